@@ -1,0 +1,186 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using NGraphics;
+using Seldevel;
+using CoreLib;
+using Seldevel.Controller;
+using Seldevel.Model;
+using Seldevel.Settings;
+using Seldevel.Settings.Server;
+using Seldevel.WebInterface.Models;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.ModelBinding;
+using Microsoft.AspNetCore.Mvc.ViewFeatures;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+using Utils;
+
+namespace WebInterface
+{
+    /// <summary>
+    /// Holds the column layouts, configurations and cached views for the dashboard, and keeps the
+    /// cached views in step with server setting and summary-list changes.
+    /// </summary>
+    class ControlManagerPluginContext
+    {
+        WindowHelper targetColDefs;
+        WindowHelper summaryColDefs;
+        ServerConnection connection;
+        IBaseConfiguration[] configurations;
+        SettingStorage settings;
+
+        public Dictionary<string, DialogSet> nextName = new Dictionary<string, DialogSet>();
+        /// <summary>
+        /// ClearAddin removes entries by their UniqueID, so entries are expected to be keyed by
+        /// that same UniqueID.
+        /// </summary>
+        public Dictionary<string, DeploymentEventArgs> j = new Dictionary<string, DeploymentEventArgs>();
+
+        readonly PcitureHelperPluginContext pictureHelper;
+
+        public ControlManagerPluginContext(ServerConnection connection, SettingStorage settings, PcitureHelperPluginContext pictureHelper)
+        {
+            this.pictureHelper = pictureHelper;
+            this.Connection = connection;
+            this.SettingStorage = settings;
+            // Handlers are attached before the column definitions load, so a settings change
+            // raised during loading already reaches OrderAssembly.
+            this.Init();
+        }
+
+        public WindowHelper TargetColDefs { get { return targetColDefs; } private set { targetColDefs = value; } }
+        public WindowHelper SummaryColDefs { get { return summaryColDefs; } private set { summaryColDefs = value; } }
+        public PartitionEditor UpdateRegistry { get { return ServerContextPluginContext.UpdateRegistry(Connection.PingServer); } }
+        public ServerConnection Connection { get { return connection; } private set { connection = value; } }
+        public IBaseConfiguration[] Configurations { get { return configurations; } private set { configurations = value; } }
+        public SettingStorage SettingStorage { get { return settings; } private set { settings = value; } }
+
+        void ResolveResource(Exception exception)
+        {
+            pictureHelper.UpdateRegistry(exception);
+        }
+
+        void Init()
+        {
+
+            Connection.PingServer.SettingsChangedEvent += OrderAssembly;
+            Connection.PingServer.SummaryListUpdated += ClearAddin;
+
+            TargetColDefs = StoreTypePluginContext.UpdateRegistry(Connection.TargetColumnDefs.ResolveResource());
+
+            // Widths are widened by 1.4 once, at construction; a width of 100 becomes 140. Running
+            // this again would compound the scaling.
+            foreach (QueueScope colDef in TargetColDefs)
+            {
+                colDef.EditComponent = (float)(colDef.EditComponent * 1.4);
+            }
+
+            SummaryColDefs = StoreTypePluginContext.UpdateRegistry(Connection.SummaryColumnDefs.ResolveResource());
+
+            foreach (QueueScope colDef in SummaryColDefs)
+            {
+                colDef.EditComponent = (float)(colDef.EditComponent * 1.4);
+            }
+
+
+        }
+
+        /// <summary>
+        /// Reloads the configurations and rebuilds the display settings of every cached view under
+        /// one lock, so both maps see the same configuration set.
+        /// </summary>
+        void OrderAssembly(ISettingsChangedEventArgs e)
+        {
+            lock (UpdateRegistry)
+            {
+                Configurations = UpdateRegistry.GetConfigurations();
+                foreach (DeploymentEventArgs Args in j.Values.Select(q => q)) ((MemoryDictionary)Args).nextName = PrintProject(((MemoryDictionary)Args).UpdateRegistry());
+                foreach (DialogSet Project in nextName.Select(q => q.Value)) ((MemoryDictionary)Project).nextName = PrintProject(((MemoryDictionary)Project).UpdateRegistry());
+            }
+        }
+
+        /// <summary>
+        /// Drops cached views in j whose summary no longer appears in the server's summary list.
+        /// </summary>
+        void ClearAddin()
+        {
+            List<ISummaryDetails> details = UpdateRegistry.GetAllSummaryDetails();
+
+            List<string> orphanedArgs = new List<string>();
+
+            foreach (DeploymentEventArgs Args in j.Values)
+            {
+                if (details.FirstOrDefault(q => ConfigSetPluginContext.UpdateRegistry(q.UniqueID, Args.UniqueID)) == null)
+                    orphanedArgs.Add(Args.UniqueID);
+            }
+
+            // Removal happens in a second pass because removing from a dictionary while
+            // enumerating it throws InvalidOperationException.
+            foreach (string orphan in orphanedArgs)
+            {
+                bool removed = j.Remove(orphan);
+            }
+        }
+
+        /// <summary>
+        /// Empty path segments are discarded, so doubled or trailing separators do not create extra
+        /// parts. When the helper's result is not 1, the second segment must be an integer.
+        /// Otherwise int.Parse or the index throws. A null host is reported as an exception that
+        /// quotes the path.
+        /// </summary>
+        public IHost BuildFunction(DialogSet dialogSet, string path)
+        {
+            string[] pathParts = path.Split(new string[] { MenuItemFactoryPluginContext.UpdateRegistry(448) }, StringSplitOptions.RemoveEmptyEntries);
+
+            IHost host;
+
+            if (DockingPaneQueuePluginContext.UpdateRegistry(pathParts) == 1)
+            {
+                host = dialogSet.TargetHost;
+            }
+            else
+            {
+                int index = int.Parse(pathParts[1]);
+                host = dialogSet.BatchBuildProject(index);
+            }
+
+            if (host == null)
+            {
+                throw new Exception(string.Format(MenuItemFactoryPluginContext.UpdateRegistry(496), path));
+            }
+
+            return host;
+        }
+
+        /// <summary>
+        /// Returns the display settings of the configuration whose ID matches groupName, or the
+        /// defaults when none matches. Configurations are loaded on first use if no settings change
+        /// has filled them yet.
+        /// </summary>
+        DisplaySettings PrintProject(string groupName)
+        {
+            IBaseConfiguration[] configurations = Configurations ?? (Configurations = UpdateRegistry.GetConfigurations());
+            int index = Array.FindIndex(configurations, q => ConfigSetPluginContext.UpdateRegistry(q.ID, groupName));
+            DisplaySettings display = DisplaySettings.GetDefaults();
+            if (index >= 0)
+            {
+                display = new DisplaySettings(ResourceResolverPluginContext.UpdateRegistry(configurations[index]));
+            }
+
+            return display;
+        }
+
+        void CleanNetwork(Exception exception)
+        {
+            ResolveResource(exception);
+        }
+
+        void TogglePane(Exception exception)
+        {
+            ResolveResource(exception);
+        }
+    }
+}

@@ -1,0 +1,231 @@
+using System;
+using Seldevel.Model;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using CoreLib;
+
+using Seldevel.Controller;
+using Seldevel.Model.Build;
+using Seldevel.Model.Summary;
+using System.Runtime.InteropServices.ComTypes;
+using System.Linq;
+
+namespace WebInterface
+{
+    partial class PageLayoutPluginContext
+    {
+        private readonly ControlManagerPluginContext PingServer;
+
+        public PageLayoutPluginContext(ControlManagerPluginContext PingServer)
+        {
+            this.PingServer = PingServer;
+        }
+
+        /// <summary>
+        /// Emits one JSON object per column in enumeration order, each with a zero-based position.
+        /// The type code is taken from the first helper that returns non-null, and 10 is used when
+        /// none does.
+        /// </summary>
+        JArray GetCommand(WindowHelper colDefs)
+        {
+            JArray columnsArray = new JArray();
+
+            int index = 0;
+
+            foreach (QueueScope column in colDefs)
+            {
+                JObject tmp = new JObject();
+
+                tmp[MenuItemFactoryPluginContext.UpdateRegistry(1203)] = BitmapConverterPluginContext.UpdateRegistry(column.Name);
+                tmp[MenuItemFactoryPluginContext.UpdateRegistry(1212)] = BitmapConverterPluginContext.UpdateRegistry(column.Caption);
+                tmp[MenuItemFactoryPluginContext.UpdateRegistry(1227)] = ImageCollectionPluginContext.UpdateRegistry(column.EditComponent);
+                tmp[MenuItemFactoryPluginContext.UpdateRegistry(1238)] = TemplateManagerPluginContext.UpdateRegistry(column.Visible);
+                tmp[MenuItemFactoryPluginContext.UpdateRegistry(1253)] = DeploymentManagerPluginContext.UpdateRegistry(index++);
+
+                if (AssemblyLayoutPluginContext.UpdateRegistry(column) != null)
+
+                {
+                    tmp[MenuItemFactoryPluginContext.UpdateRegistry(1270)] = DeploymentManagerPluginContext.UpdateRegistry(0);
+                }
+
+                else
+                    if (DeploymentDesignerPluginContext.UpdateRegistry(column) != null)
+                {
+                    tmp[MenuItemFactoryPluginContext.UpdateRegistry(1270)] = DeploymentManagerPluginContext.UpdateRegistry(3);
+                }
+
+                else
+                        if (SelectionStreamPluginContext.UpdateRegistry(column) != null)
+                {
+                    tmp[MenuItemFactoryPluginContext.UpdateRegistry(1270)] = DeploymentManagerPluginContext.UpdateRegistry(4);
+                }
+
+                else
+                            if (PluginEventArgsPluginContext.UpdateRegistry(column) != null)
+                {
+                    tmp[MenuItemFactoryPluginContext.UpdateRegistry(1270)] = DeploymentManagerPluginContext.UpdateRegistry(9);
+                }
+                else
+                                if (GroupHelperPluginContext.UpdateRegistry(column) != null)
+                {
+                    tmp[MenuItemFactoryPluginContext.UpdateRegistry(1270)] = DeploymentManagerPluginContext.UpdateRegistry(11);
+                }
+                else
+                                    if (ToolboxTokenPluginContext.UpdateRegistry(column) != null)
+                {
+                    tmp[MenuItemFactoryPluginContext.UpdateRegistry(1270)] = DeploymentManagerPluginContext.UpdateRegistry(12);
+                }
+                else
+                {
+                    tmp[MenuItemFactoryPluginContext.UpdateRegistry(1270)] = DeploymentManagerPluginContext.UpdateRegistry(10);
+                }
+
+                columnsArray.Add(tmp);
+            }
+
+            return columnsArray;
+        }
+
+        /// <summary>
+        /// Wraps the built JSON in a response whose status is always 200; errors surface only as
+        /// exceptions from CloseCondition.
+        /// </summary>
+        public ContentResult ClearAddin(DialogSet dialogSet, DeploymentEventArgs create, HttpRequest request)
+        {
+            JObject response = CloseCondition(dialogSet, create, request);
+
+            return new ContentResult()
+            {
+                Content = response.ToString(),
+                ContentType = MenuItemFactoryPluginContext.UpdateRegistry(1329),
+                StatusCode = 200,
+            };
+        }
+
+        /// <summary>
+        /// Each optional section is added only when its query parameter is present. Absent
+        /// parameters yield empty values and Any() is false.
+        /// </summary>
+        public JObject CloseCondition(DialogSet dialogSet, DeploymentEventArgs create, HttpRequest request)
+        {
+            BuildFunction(dialogSet, create, request);
+
+            JObject group = new JObject();
+            // With neither view given, a view is created for the all-targets summary, or for the
+            // fallback ID when no summary is marked all-targets.
+            if (create == null && dialogSet == null)
+            {
+                create = this.PingServer.HideGroup(
+                AssemblyManagerPluginContext.UpdateRegistry(MenuItemFactoryPluginContext.UpdateRegistry(669),
+                CommandLayoutPluginContext.ResolveResource(PingServer.UpdateRegistry.GetAllSummaryDetails().FirstOrDefault(q => q.IsAllTargets)?.UniqueID ?? NetworkOptionsPluginContext.nextName)));
+            }
+
+            if (create != null)
+            {
+                create.SplitAddin();
+                group[MenuItemFactoryPluginContext.UpdateRegistry(1362)] = UpdateRegistry(create);
+            }
+
+            // Written after the create entry under the same key, so when both views are given the
+            // dialog set's data wins.
+            if (dialogSet != null)
+            {
+                dialogSet.TraceGraphViewModel.InsertProcess();
+                group[MenuItemFactoryPluginContext.UpdateRegistry(1362)] = ResolveResource(dialogSet);
+            }
+
+            if (request.Query[MenuItemFactoryPluginContext.UpdateRegistry(1389)].Any())
+            {
+                JArray list = new JArray();
+                JObject value = new JObject();
+
+                // All-targets summaries come first, then the rest by name. The final flag is true
+                // for every summary except all-targets ones.
+                foreach (ISummaryDetails details in PingServer.UpdateRegistry.GetAllSummaryDetails().OrderByDescending(q => q.IsAllTargets).ThenBy(q => q.Name))
+                {
+                    value = new JObject();
+                    value[MenuItemFactoryPluginContext.UpdateRegistry(652)] = BitmapConverterPluginContext.UpdateRegistry(AssemblyManagerPluginContext.
+                        UpdateRegistry(MenuItemFactoryPluginContext.UpdateRegistry(669), CommandLayoutPluginContext.ResolveResource(details.UniqueID)));
+                    value[MenuItemFactoryPluginContext.UpdateRegistry(585)] = BitmapConverterPluginContext.UpdateRegistry(details.Name ?? MenuItemFactoryPluginContext.UpdateRegistry(1408));
+                    value[MenuItemFactoryPluginContext.UpdateRegistry(1439)] = DeploymentManagerPluginContext.UpdateRegistry(details.Hosts.Count());
+                    value[MenuItemFactoryPluginContext.UpdateRegistry(608)] = TemplateManagerPluginContext.UpdateRegistry(!details.IsAllTargets);
+                    list.Add(value);
+                }
+
+                group[MenuItemFactoryPluginContext.UpdateRegistry(1389)] = list;
+            }
+
+            if (request.Query[MenuItemFactoryPluginContext.UpdateRegistry(1462)].Any() || request.Query[MenuItemFactoryPluginContext.UpdateRegistry(1477)].Any())
+            {
+                // Either of the two parameters requests column definitions, and create's columns
+                // take precedence over the dialog set's.
+                if (create != null)
+                {
+                    group[MenuItemFactoryPluginContext.UpdateRegistry(1504)] = GetCommand(((MemoryDictionary)create).ColDefs);
+                }
+                else
+                        if (dialogSet != null)
+                {
+                    group[MenuItemFactoryPluginContext.UpdateRegistry(1504)] = GetCommand(((MemoryDictionary)dialogSet).ColDefs);
+                }
+            }
+
+            if (request.Query[MenuItemFactoryPluginContext.UpdateRegistry(1529)].Any())
+            {
+                group[MenuItemFactoryPluginContext.UpdateRegistry(1552)] = OrderAssembly(dialogSet, create);
+            }
+
+            if (request.Query[MenuItemFactoryPluginContext.UpdateRegistry(1563)].Any())
+            {
+                IBaseConfiguration[] configurations = PingServer.UpdateRegistry.GetConfigurations();
+                JArray array = new JArray();
+                // Each configuration becomes a two-element array of ID and name, in the order the
+                // server returns them.
+                for (int i = 0; i < configurations.Count(); i++)
+                {
+                    array.Add(new JArray()
+                    {
+                      configurations[i].ID, configurations[i].Name,
+                    });
+                }
+
+                group[MenuItemFactoryPluginContext.UpdateRegistry(1590)] = array;
+            }
+
+            if (request.Query[MenuItemFactoryPluginContext.UpdateRegistry(1615)].Any())
+            {
+                // .Result blocks this request thread until the task finishes, and a failure
+                // arrives wrapped in AggregateException. A null result leaves the whole section
+                // out of the response.
+                var sentinels = PingServer.UpdateRegistry.GetSentinels().Result;
+                if (sentinels != null)
+                {
+                    JArray list = new JArray();
+                    // The first row is a fixed header pair. The rows after it hold each sentinel's
+                    // ID and a label built from its name and online state.
+                    list.Add(new JArray()
+                    {
+                        MenuItemFactoryPluginContext.UpdateRegistry(1198), MenuItemFactoryPluginContext.UpdateRegistry(1636),
+                    });
+
+                    foreach (ClientSentinelInfo s in sentinels)
+                    {
+                        string DataContext = s.IsOnline ? AssemblyManagerPluginContext.UpdateRegistry(s.Name, MenuItemFactoryPluginContext.UpdateRegistry(1663)) :
+                            AssemblyManagerPluginContext.UpdateRegistry(s.Name, MenuItemFactoryPluginContext.UpdateRegistry(1682));
+
+                        list.Add(new JArray()
+                        {
+                            DiskScopePluginContext.UpdateRegistry(s.ID), BitmapConverterPluginContext.UpdateRegistry(DataContext),
+                        });
+                    }
+
+                    group[MenuItemFactoryPluginContext.UpdateRegistry(1703)] = list;
+                }
+            }
+
+            return group;
+        }
+    }
+}

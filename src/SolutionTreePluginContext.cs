@@ -1,0 +1,300 @@
+using CoreLib;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Net;
+using System.Threading.Tasks;
+using Utils;
+using Seldevel.Controller;
+using Seldevel.Model;
+using Seldevel.Settings;
+
+namespace WebInterface
+{
+    [Route("cmd")]
+    class SolutionTreePluginContext : Controller
+    {
+        private readonly ControlManagerPluginContext controlManager;
+        private readonly PageLayoutPluginContext pageLayout;
+
+        public SolutionTreePluginContext(ControlManagerPluginContext controlManager, PageLayoutPluginContext pageLayout)
+        {
+            this.controlManager = controlManager;
+            this.pageLayout = pageLayout;
+        }
+
+        [Route(""), HttpGet]
+        public IActionResult UpdateRegistry([FromQuery(Name = "ID")] string id)
+        {
+            DialogSet targetCollector = null;
+            DeploymentEventArgs updatedDeployment = null;
+
+            if (!String.IsNullOrEmpty(id))
+            {
+                if (id.StartsWith("e"))
+                {
+                    updatedDeployment = controlManager.HideGroup(id);
+                }
+                else
+                {
+                    targetCollector = controlManager.CloseCondition(id);
+                }
+            }
+
+            return pageLayout.ClearAddin(targetCollector, updatedDeployment, base.Request);
+        }
+
+        [Route("newsummary"), HttpGet]
+        public IActionResult ResolveResource([FromQuery(Name = "name")] string name, [FromQuery(Name = "addhost")] string addHostId)
+        {
+            string selectedSummaryName = name;
+            IHost addHost = null;
+            DialogSet currentSummary = null;
+
+            if (!String.IsNullOrEmpty(addHostId))
+            {
+                currentSummary = controlManager.CloseCondition(addHostId);
+                addHost = controlManager.BuildFunction(currentSummary, addHostId);
+            }
+
+            ISummary newSummary = controlManager.UpdateRegistry.CreateNewSummary(selectedSummaryName);
+            if (addHost != null)
+            {
+                newSummary.AddHost(currentSummary.CollectorID, addHost.HostID);
+            }
+
+            return pageLayout.ClearAddin(null, controlManager.HideGroup("e" + newSummary.UniqueID), base.Request);
+        }
+
+        [Route("newtarget"), HttpGet]
+        public IActionResult EditComponent([FromQuery(Name = "target")] string targetName)
+        {
+            DirectoryQueue target = DirectoryQueue.BuildFunction(targetName, false);
+            IPAddress ip = target.IPAddress;
+            if (WindowEventArgsPluginContext.UpdateRegistry(ip))
+            {
+                ip = DatabaseContext.EditComponent(controlManager.UpdateRegistry.DnsResolver, target);
+
+                if (WindowEventArgsPluginContext.UpdateRegistry(ip))
+                {
+                    throw new Exception(String.Format("Could not resolve target \"{0}\"", targetName));
+                }
+            }
+
+            string targetID = controlManager.UpdateRegistry.CreateNewTrace(
+                target.EditComponent, ip, target.Hostname, null, TimeSpan.Zero, null, true);
+            ICollector collector = controlManager.UpdateRegistry.GetCollectorByID(targetID);
+            DialogSet targetCollector = new DialogSet(controlManager.UpdateRegistry, controlManager.Connection.LicenseService,
+                DisplaySettings.GetDefaults(), GeneralSettings.GetDefaults(), controlManager.TargetColDefs.EditComponent(),
+                new DialogToken((action, delay) => action()));
+
+            targetCollector.EnableMenuItem(collector, true);
+
+            return pageLayout.ClearAddin(targetCollector, null, base.Request);
+        }
+
+        [Route("newtargetwithagent"), HttpGet]
+        public async Task<IActionResult> OrderAssembly(
+            [FromQuery(Name = "ConfigurationID")] string configurationId,
+            [FromQuery(Name = "Interval")] double? interval,
+            [FromQuery(Name = "Target")] string targetName,
+            [FromQuery(Name = "hubSentinelID")] long hubSentinelId)
+        {
+            DirectoryQueue target = DirectoryQueue.BuildFunction(targetName, false);
+            if (WindowEventArgsPluginContext.UpdateRegistry(target.IPAddress))
+            {
+                if (WindowEventArgsPluginContext.UpdateRegistry(await DatabaseContext.OrderAssembly(controlManager.UpdateRegistry.DnsResolver, target)))
+                {
+                    throw new Exception(String.Format("Could not resolve target \"{0}\"", targetName));
+                }
+            }
+
+            string targetID = String.Empty;
+            if (interval.HasValue)
+            {
+                targetID = await controlManager.UpdateRegistry.CreateNewTraceOnSentinel(
+                    target.EditComponent, configurationId, controlManager.UpdateRegistry.DefaultTraceInterval, hubSentinelId, false);
+            }
+            else
+            {
+                targetID = await controlManager.UpdateRegistry.CreateNewTraceOnSentinel(
+                    target.EditComponent, configurationId, TimeSpan.Zero, hubSentinelId, false);
+            }
+            ICollector collector = controlManager.UpdateRegistry.GetCollectorByID(targetID);
+            DialogSet targetCollector = new DialogSet(controlManager.UpdateRegistry, controlManager.Connection.LicenseService,
+                DisplaySettings.GetDefaults(), GeneralSettings.GetDefaults(), controlManager.TargetColDefs.EditComponent(),
+                new DialogToken((action, delay) => action()));
+
+            targetCollector.EnableMenuItem(collector, true);
+
+            return pageLayout.ClearAddin(targetCollector, null, base.Request);
+        }
+
+        [Route("addhost"), HttpGet]
+        public async Task<IActionResult> ClearAddin([FromQuery(Name = "host")] string hostId, [FromQuery(Name = "ID")] string summaryId)
+        {
+            IHost addHost = null;
+            DialogSet addCollector = null;
+
+            if (!String.IsNullOrEmpty(hostId))
+            {
+                addHost = null;
+                addCollector = controlManager.CloseCondition(hostId);
+                addHost = controlManager.BuildFunction(addCollector, hostId);
+            }
+
+            DeploymentEventArgs updatedSummary = controlManager.HideGroup(summaryId);
+
+            if (addHost != null)
+            {
+                ActionManager addComplete = await updatedSummary.RegisterSelection(addCollector.CollectorID, addHost.HostID);
+
+                if (addComplete != null)
+                {
+                    updatedSummary.CheckManager(addComplete);
+                }
+            }
+
+            return pageLayout.ClearAddin(null, updatedSummary, base.Request);
+        }
+
+        [Route("removefromsummary"), HttpGet]
+        public IActionResult CloseCondition([FromQuery(Name = "host")] string hostId, [FromQuery(Name = "ID")] string summaryId)
+        {
+            IHost removeHost = null;
+            DialogSet removeCollector = null;
+
+            if (!String.IsNullOrEmpty(hostId))
+            {
+                removeCollector = controlManager.CloseCondition(hostId);
+                removeHost = controlManager.BuildFunction(removeCollector, hostId);
+            }
+
+            DeploymentEventArgs updatedSummary = controlManager.HideGroup(summaryId);
+
+            if (removeHost != null)
+            {
+                ActionManager removeComplete = updatedSummary.CopyReference(removeCollector.CollectorID, removeHost.HostID);
+
+                if (removeComplete != null)
+                {
+                    updatedSummary.IncreaseMethod(removeComplete);
+                }
+            }
+
+            return pageLayout.ClearAddin(null, updatedSummary, base.Request);
+        }
+
+        [Route("renamesummary"), HttpGet]
+        public IActionResult BuildFunction([FromQuery(Name = "name")] string name, [FromQuery(Name = "ID")] string summaryId)
+        {
+            DeploymentEventArgs updatedSummary = controlManager.HideGroup(summaryId);
+            updatedSummary.Name = name;
+
+            return pageLayout.ClearAddin(null, updatedSummary, base.Request);
+        }
+
+        [Route("closesummary"), HttpGet]
+        public IActionResult HideGroup([FromQuery(Name = "ID")] string summaryId)
+        {
+            DeploymentEventArgs deleteSummary = controlManager.HideGroup(summaryId);
+
+            if (deleteSummary != null)
+            {
+                controlManager.UpdateRegistry.DeleteSummary(deleteSummary.UniqueID);
+            }
+
+            return pageLayout.ClearAddin(null, null, base.Request);
+        }
+
+        [Route("stoptrace"), HttpGet]
+        public IActionResult PrintProject([FromQuery(Name = "ID")] string id)
+        {
+            DialogSet pausedCollector = null;
+            if (!String.IsNullOrEmpty(id))
+            {
+                pausedCollector = controlManager.CloseCondition(id);
+                pausedCollector.SelectStore();
+            }
+
+            return pageLayout.ClearAddin(pausedCollector, null, base.Request);
+        }
+
+        [Route("resumetrace"), HttpGet]
+        public IActionResult CleanNetwork([FromQuery(Name = "ID")] string id)
+        {
+            DialogSet resumedCollector = null;
+            if (!String.IsNullOrEmpty(id))
+            {
+                resumedCollector = controlManager.CloseCondition(id);
+                resumedCollector.Exit();
+            }
+
+            return pageLayout.ClearAddin(resumedCollector, null, base.Request);
+        }
+
+        [Route("resettrace"), HttpGet]
+        public IActionResult TogglePane([FromQuery(Name = "ID")] string id)
+        {
+            DialogSet currentCollector = null;
+            if (!String.IsNullOrEmpty(id))
+            {
+                currentCollector = controlManager.CloseCondition(id);
+
+                string target = currentCollector.OriginalTarget;
+                currentCollector.HideImage(true);
+
+                currentCollector = null;
+
+                DirectoryQueue specifiedTarget = DirectoryQueue.BuildFunction(target, false);
+                IPAddress ip = specifiedTarget.IPAddress;
+                if (WindowEventArgsPluginContext.UpdateRegistry(ip))
+                {
+                    ip = DatabaseContext.EditComponent(controlManager.UpdateRegistry.DnsResolver, specifiedTarget);
+
+                    if (WindowEventArgsPluginContext.UpdateRegistry(ip))
+                    {
+                        throw new Exception("Could not resolve target \"" + target + "\"");
+                    }
+                }
+
+                string targetID = controlManager.UpdateRegistry.CreateNewTrace(specifiedTarget.EditComponent,
+                    ip, specifiedTarget.Hostname, null, TimeSpan.Zero, null, true);
+
+                ICollector collector = controlManager.UpdateRegistry.GetCollectorByID(targetID);
+                currentCollector = new DialogSet(controlManager.UpdateRegistry, controlManager.Connection.LicenseService,
+                    DisplaySettings.GetDefaults(), GeneralSettings.GetDefaults(), controlManager.TargetColDefs.EditComponent(),
+                    new DialogToken((action, delay) => action()));
+
+                currentCollector.EnableMenuItem(collector, true);
+
+                controlManager.nextName.Add(currentCollector.CollectorID, currentCollector);
+                return pageLayout.ClearAddin(currentCollector, null, base.Request);
+            }
+
+            return pageLayout.ClearAddin(currentCollector, null, base.Request);
+        }
+
+        [Route("close"), HttpGet]
+        public IActionResult ConnectDomain([FromQuery(Name = "ID")] string id)
+        {
+            DialogSet removeCollector = null;
+
+            if (!String.IsNullOrEmpty(id))
+            {
+                removeCollector = controlManager.CloseCondition(id);
+
+                string target = removeCollector.OriginalTarget;
+                bool removedWindow = controlManager.nextName.Remove(removeCollector.CollectorID);
+                removeCollector.HideImage(true);
+
+                removeCollector = null;
+            }
+
+            return pageLayout.ClearAddin(null, null, base.Request);
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using System.Collections.Concurrent;
+using System.Net.NetworkInformation;
+
+namespace WebInterface
+{
+    [Route("getimage")]
+    class ToolbarTokenPluginContext : Controller
+    {
+        private ControlManagerPluginContext controlManager;
+        private DockingPaneListPluginContext dockingPaneList;
+
+        public ToolbarTokenPluginContext(ControlManagerPluginContext controlManager, DockingPaneListPluginContext dockingPaneList)
+        {
+            this.controlManager = controlManager;
+            this.dockingPaneList = dockingPaneList;
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using Seldevel.Model.Acl;
+using Seldevel.Settings;
+using Seldevel.Settings.Server;
+
+namespace WebInterface
+{
+    /// <summary>
+    /// Holds the current web server settings, which ResolveResource swaps out when they change at
+    /// runtime.
+    /// </summary>
+    class VectorPluginContext
+    {
+        private WebServerSettings settings;
+        public VectorPluginContext(WebServerSettings settings)
+        {
+            this.settings = settings;
+        }
+
+        public WebServerSettings UpdateRegistry { get { return settings; } }
+        public void ResolveResource(WebServerSettings settings) { this.settings = settings; }
+
+    }
+}
