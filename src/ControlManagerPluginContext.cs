@@ -39,9 +39,9 @@ namespace WebInterface
         /// </summary>
         public Dictionary<string, DeploymentEventArgs> j = new Dictionary<string, DeploymentEventArgs>();
 
-        readonly PcitureHelperPluginContext pictureHelper;
+        readonly ErrorReporter pictureHelper;
 
-        public ControlManagerPluginContext(ServerConnection connection, SettingStorage settings, PcitureHelperPluginContext pictureHelper)
+        public ControlManagerPluginContext(ServerConnection connection, SettingStorage settings, ErrorReporter pictureHelper)
         {
             this.pictureHelper = pictureHelper;
             this.Connection = connection;
@@ -60,7 +60,7 @@ namespace WebInterface
 
         void ResolveResource(Exception exception)
         {
-            pictureHelper.UpdateRegistry(exception);
+            pictureHelper.Report(exception);
         }
 
         void Init()
@@ -171,6 +171,66 @@ namespace WebInterface
             }
 
             return display;
+        }
+
+        /// <summary>
+        /// Returns the view of the trace that the collector ID or host path names, made and cached
+        /// on first use. Throws TargetNotFoundException when the server has no such trace.
+        /// </summary>
+        public DialogSet CloseCondition(string id)
+        {
+            string collectorID = id.Split(new string[] { MenuItemFactoryPluginContext.UpdateRegistry(448) }, StringSplitOptions.RemoveEmptyEntries)[0];
+
+            lock (UpdateRegistry)
+            {
+                DialogSet dialogSet;
+                if (nextName.TryGetValue(collectorID, out dialogSet))
+                {
+                    return dialogSet;
+                }
+
+                ICollector collector = UpdateRegistry.GetCollectorByID(collectorID);
+                if (collector == null)
+                {
+                    throw new TargetNotFoundException(string.Format("Target \"{0}\" not found", id));
+                }
+
+                dialogSet = new DialogSet(UpdateRegistry, Connection.LicenseService,
+                    DisplaySettings.GetDefaults(), GeneralSettings.GetDefaults(), TargetColDefs.EditComponent(),
+                    new DialogToken((action, delay) => action()));
+                dialogSet.EnableMenuItem(collector, true);
+                ((MemoryDictionary)dialogSet).nextName = PrintProject(((MemoryDictionary)dialogSet).UpdateRegistry());
+                nextName[dialogSet.CollectorID] = dialogSet;
+                return dialogSet;
+            }
+        }
+
+        /// <summary>
+        /// Returns the view of the summary that id ("e" and its UniqueID) names, made and cached on
+        /// first use; null when the server does not list that summary.
+        /// </summary>
+        public DeploymentEventArgs HideGroup(string id)
+        {
+            string uniqueID = id.Substring(1);
+
+            lock (UpdateRegistry)
+            {
+                DeploymentEventArgs summary;
+                if (j.TryGetValue(uniqueID, out summary))
+                {
+                    return summary;
+                }
+
+                if (UpdateRegistry.GetAllSummaryDetails().FirstOrDefault(q => ConfigSetPluginContext.UpdateRegistry(q.UniqueID, uniqueID)) == null)
+                {
+                    return null;
+                }
+
+                summary = new DeploymentEventArgs(UpdateRegistry, uniqueID, SummaryColDefs.EditComponent());
+                ((MemoryDictionary)summary).nextName = PrintProject(((MemoryDictionary)summary).UpdateRegistry());
+                j[summary.UniqueID] = summary;
+                return summary;
+            }
         }
 
         void CleanNetwork(Exception exception)

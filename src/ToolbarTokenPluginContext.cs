@@ -9,9 +9,9 @@ namespace WebInterface
     class ToolbarTokenPluginContext : Controller
     {
         private ControlManagerPluginContext controlManager;
-        private DockingPaneListPluginContext dockingPaneList;
+        private CanvasCreationHandler dockingPaneList;
 
-        public ToolbarTokenPluginContext(ControlManagerPluginContext controlManager, DockingPaneListPluginContext dockingPaneList)
+        public ToolbarTokenPluginContext(ControlManagerPluginContext controlManager, CanvasCreationHandler dockingPaneList)
         {
             this.controlManager = controlManager;
             this.dockingPaneList = dockingPaneList;
