@@ -116,12 +116,12 @@ namespace WebInterface
             if (interval.HasValue)
             {
                 targetID = await controlManager.UpdateRegistry.CreateNewTraceOnSentinel(
-                    target.EditComponent, configurationId, controlManager.UpdateRegistry.DefaultTraceInterval, hubSentinelId, false);
+                    target.EditComponent, configurationId, TimeSpan.FromSeconds(interval.Value), hubSentinelId, false);
             }
             else
             {
                 targetID = await controlManager.UpdateRegistry.CreateNewTraceOnSentinel(
-                    target.EditComponent, configurationId, TimeSpan.Zero, hubSentinelId, false);
+                    target.EditComponent, configurationId, controlManager.UpdateRegistry.DefaultTraceInterval, hubSentinelId, false);
             }
             ICollector collector = controlManager.UpdateRegistry.GetCollectorByID(targetID);
             DialogSet targetCollector = new DialogSet(controlManager.UpdateRegistry, controlManager.Connection.LicenseService,
@@ -245,6 +245,7 @@ namespace WebInterface
                 currentCollector = controlManager.CloseCondition(id);
 
                 string target = currentCollector.OriginalTarget;
+                controlManager.nextName.Remove(currentCollector.CollectorID);
                 currentCollector.HideImage(true);
 
                 currentCollector = null;

@@ -108,7 +108,16 @@ namespace WebInterface
 					services.AddSingleton<PageLayoutPluginContext>();
 				})
 				.Build();
-				webHost.Start();
+				try
+				{
+					webHost.Start();
+				}
+				catch
+				{
+					webHost.Dispose();
+					webHost = PcitureResolverPluginContext.nextName;
+					throw;
+				}
 
 				var env = webHost.Services.GetService<IHostingEnvironment>();
 				var applicationLifetime = webHost.Services.GetService<IApplicationLifetime>();

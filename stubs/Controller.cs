@@ -122,21 +122,21 @@ namespace Seldevel.Controller
         /// </summary>
         public string CreateNewTrace(string target, IPAddress ip, string hostname, string configurationID, TimeSpan interval, string description, bool start)
         {
-            return AddTrace(target, hostname ?? ip?.ToString() ?? target, configurationID);
+            return AddTrace(target, hostname ?? ip?.ToString() ?? target, configurationID, interval);
         }
 
         public Task<string> CreateNewTraceOnSentinel(string target, string configurationID, TimeSpan interval, long sentinelID, bool start)
         {
-            return Task.FromResult(AddTrace(target, target, configurationID));
+            return Task.FromResult(AddTrace(target, target, configurationID, interval));
         }
 
-        string AddTrace(string target, string hostName, string configurationID)
+        string AddTrace(string target, string hostName, string configurationID, TimeSpan interval)
         {
             // Digits only, so an ID is never taken for a summary's "e" ID or split as a host path.
             string id = Interlocked.Increment(ref lastTraceID).ToString();
             lock (traces)
             {
-                traces[id] = new Trace(id, target, hostName, configurationID);
+                traces[id] = new Trace(id, target, hostName, configurationID, interval);
             }
             return id;
         }
@@ -166,9 +166,10 @@ namespace Seldevel.Controller
 
     class Trace : ICollector
     {
-        public Trace(string id, string originalTarget, string hostName, string configurationID)
+        public Trace(string id, string originalTarget, string hostName, string configurationID, TimeSpan interval)
         {
             ID = id;
+            Interval = interval;
             OriginalTarget = originalTarget;
             ConfigurationID = configurationID;
             Hosts = new List<IHost> { new Host(id, 0, hostName) };
@@ -177,6 +178,7 @@ namespace Seldevel.Controller
         public string ID { get; }
         public string ConfigurationID { get; }
         public string OriginalTarget { get; }
+        public TimeSpan Interval { get; }
         public IList<IHost> Hosts { get; }
         public bool Running { get; set; } = true;
     }

@@ -40,6 +40,8 @@ namespace Seldevel.Model
         string ID { get; }
         string ConfigurationID { get; }
         string OriginalTarget { get; }
+        // How often the trace samples its hosts.
+        System.TimeSpan Interval { get; }
         IList<IHost> Hosts { get; }
     }
 
