@@ -53,7 +53,7 @@ namespace WebInterface
 
         public WindowHelper TargetColDefs { get { return targetColDefs; } private set { targetColDefs = value; } }
         public WindowHelper SummaryColDefs { get { return summaryColDefs; } private set { summaryColDefs = value; } }
-        public PartitionEditor UpdateRegistry { get { return ServerContextPluginContext.UpdateRegistry(Connection.PingServer); } }
+        public PartitionEditor UpdateRegistry { get { return (PartitionEditor)Connection.PingServer; } }
         public ServerConnection Connection { get { return connection; } private set { connection = value; } }
         public IBaseConfiguration[] Configurations { get { return configurations; } private set { configurations = value; } }
         public SettingStorage SettingStorage { get { return settings; } private set { settings = value; } }
@@ -69,7 +69,7 @@ namespace WebInterface
             Connection.PingServer.SettingsChangedEvent += OrderAssembly;
             Connection.PingServer.SummaryListUpdated += ClearAddin;
 
-            TargetColDefs = StoreTypePluginContext.UpdateRegistry(Connection.TargetColumnDefs.ResolveResource());
+            TargetColDefs = (WindowHelper)Connection.TargetColumnDefs.ResolveResource();
 
             // Widths are widened by 1.4 once, at construction; a width of 100 becomes 140. Running
             // this again would compound the scaling.
@@ -78,7 +78,7 @@ namespace WebInterface
                 colDef.EditComponent = (float)(colDef.EditComponent * 1.4);
             }
 
-            SummaryColDefs = StoreTypePluginContext.UpdateRegistry(Connection.SummaryColumnDefs.ResolveResource());
+            SummaryColDefs = (WindowHelper)Connection.SummaryColumnDefs.ResolveResource();
 
             foreach (QueueScope colDef in SummaryColDefs)
             {
@@ -113,7 +113,7 @@ namespace WebInterface
 
             foreach (DeploymentEventArgs Args in j.Values)
             {
-                if (details.FirstOrDefault(q => ConfigSetPluginContext.UpdateRegistry(q.UniqueID, Args.UniqueID)) == null)
+                if (details.FirstOrDefault(q => q.UniqueID == Args.UniqueID) == null)
                     orphanedArgs.Add(Args.UniqueID);
             }
 
@@ -137,7 +137,7 @@ namespace WebInterface
 
             IHost host;
 
-            if (DockingPaneQueuePluginContext.UpdateRegistry(pathParts) == 1)
+            if (pathParts.Length == 1)
             {
                 host = dialogSet.TargetHost;
             }
@@ -163,11 +163,11 @@ namespace WebInterface
         DisplaySettings PrintProject(string groupName)
         {
             IBaseConfiguration[] configurations = Configurations ?? (Configurations = UpdateRegistry.GetConfigurations());
-            int index = Array.FindIndex(configurations, q => ConfigSetPluginContext.UpdateRegistry(q.ID, groupName));
+            int index = Array.FindIndex(configurations, q => q.ID == groupName);
             DisplaySettings display = DisplaySettings.GetDefaults();
             if (index >= 0)
             {
-                display = new DisplaySettings(ResourceResolverPluginContext.UpdateRegistry(configurations[index]));
+                display = new DisplaySettings((TraceConfiguration)configurations[index]);
             }
 
             return display;
@@ -221,7 +221,7 @@ namespace WebInterface
                     return summary;
                 }
 
-                if (UpdateRegistry.GetAllSummaryDetails().FirstOrDefault(q => ConfigSetPluginContext.UpdateRegistry(q.UniqueID, uniqueID)) == null)
+                if (UpdateRegistry.GetAllSummaryDetails().FirstOrDefault(q => q.UniqueID == uniqueID) == null)
                 {
                     return null;
                 }

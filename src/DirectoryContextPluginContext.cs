@@ -48,7 +48,7 @@ namespace WebInterface
 
 			// Any request without a matching scheme, user name and password falls through to the
 			// 401 response below.
-			string au = RegistryTokenPluginContext.UpdateRegistry(context.Request.Headers[MenuItemFactoryPluginContext.UpdateRegistry(308)]);
+			string au = context.Request.Headers[MenuItemFactoryPluginContext.UpdateRegistry(308)];
 
 
 			if (au != null)
@@ -64,9 +64,9 @@ namespace WebInterface
 					string u = authSecret.Substring(0, i);
 					string p = authSecret.Substring(i + 1);
 
-					if (ConfigSetPluginContext.UpdateRegistry(u, username))
+					if (u == username)
 					{
-						if (ConfigSetPluginContext.UpdateRegistry(p, password))
+						if (p == password)
 						{
 							return next();
 						}
@@ -75,7 +75,7 @@ namespace WebInterface
 			}
 
 			context.Response.StatusCode = 401;
-			context.Response.Headers[MenuItemFactoryPluginContext.UpdateRegistry(359)] = XmlFileSerializerPluginContext.UpdateRegistry(MenuItemFactoryPluginContext.UpdateRegistry(392));
+			context.Response.Headers[MenuItemFactoryPluginContext.UpdateRegistry(359)] = MenuItemFactoryPluginContext.UpdateRegistry(392);
 			// The pipeline ends here because next is not called.
 			return Task.FromResult(false);
 		}

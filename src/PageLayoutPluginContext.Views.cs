@@ -71,15 +71,14 @@ namespace WebInterface
 
         JToken HostView(IHost host)
         {
-            return View(AssemblyManagerPluginContext.UpdateRegistry(host.CollectorID,
-                AssemblyManagerPluginContext.UpdateRegistry(MenuItemFactoryPluginContext.UpdateRegistry(448), host.HostID.ToString())), host.PreferredName);
+            return View(host.CollectorID + MenuItemFactoryPluginContext.UpdateRegistry(448) + host.HostID.ToString(), host.PreferredName);
         }
 
         JObject View(string id, string name)
         {
             JObject view = new JObject();
-            view[MenuItemFactoryPluginContext.UpdateRegistry(652)] = BitmapConverterPluginContext.UpdateRegistry(id);
-            view[MenuItemFactoryPluginContext.UpdateRegistry(585)] = BitmapConverterPluginContext.UpdateRegistry(name);
+            view[MenuItemFactoryPluginContext.UpdateRegistry(652)] = id;
+            view[MenuItemFactoryPluginContext.UpdateRegistry(585)] = name;
             return view;
         }
     }

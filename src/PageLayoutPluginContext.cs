@@ -38,48 +38,48 @@ namespace WebInterface
             {
                 JObject tmp = new JObject();
 
-                tmp[MenuItemFactoryPluginContext.UpdateRegistry(1203)] = BitmapConverterPluginContext.UpdateRegistry(column.Name);
-                tmp[MenuItemFactoryPluginContext.UpdateRegistry(1212)] = BitmapConverterPluginContext.UpdateRegistry(column.Caption);
-                tmp[MenuItemFactoryPluginContext.UpdateRegistry(1227)] = ImageCollectionPluginContext.UpdateRegistry(column.EditComponent);
-                tmp[MenuItemFactoryPluginContext.UpdateRegistry(1238)] = TemplateManagerPluginContext.UpdateRegistry(column.Visible);
-                tmp[MenuItemFactoryPluginContext.UpdateRegistry(1253)] = DeploymentManagerPluginContext.UpdateRegistry(index++);
+                tmp[MenuItemFactoryPluginContext.UpdateRegistry(1203)] = column.Name;
+                tmp[MenuItemFactoryPluginContext.UpdateRegistry(1212)] = column.Caption;
+                tmp[MenuItemFactoryPluginContext.UpdateRegistry(1227)] = column.EditComponent;
+                tmp[MenuItemFactoryPluginContext.UpdateRegistry(1238)] = column.Visible;
+                tmp[MenuItemFactoryPluginContext.UpdateRegistry(1253)] = index++;
 
-                if (AssemblyLayoutPluginContext.UpdateRegistry(column) != null)
+                if (column is TextColumn)
 
                 {
-                    tmp[MenuItemFactoryPluginContext.UpdateRegistry(1270)] = DeploymentManagerPluginContext.UpdateRegistry(0);
-                }
-
-                else
-                    if (DeploymentDesignerPluginContext.UpdateRegistry(column) != null)
-                {
-                    tmp[MenuItemFactoryPluginContext.UpdateRegistry(1270)] = DeploymentManagerPluginContext.UpdateRegistry(3);
+                    tmp[MenuItemFactoryPluginContext.UpdateRegistry(1270)] = 0;
                 }
 
                 else
-                        if (SelectionStreamPluginContext.UpdateRegistry(column) != null)
+                    if (column is NumberColumn)
                 {
-                    tmp[MenuItemFactoryPluginContext.UpdateRegistry(1270)] = DeploymentManagerPluginContext.UpdateRegistry(4);
+                    tmp[MenuItemFactoryPluginContext.UpdateRegistry(1270)] = 3;
                 }
 
                 else
-                            if (PluginEventArgsPluginContext.UpdateRegistry(column) != null)
+                        if (column is PercentColumn)
                 {
-                    tmp[MenuItemFactoryPluginContext.UpdateRegistry(1270)] = DeploymentManagerPluginContext.UpdateRegistry(9);
+                    tmp[MenuItemFactoryPluginContext.UpdateRegistry(1270)] = 4;
+                }
+
+                else
+                            if (column is TimeColumn)
+                {
+                    tmp[MenuItemFactoryPluginContext.UpdateRegistry(1270)] = 9;
                 }
                 else
-                                if (GroupHelperPluginContext.UpdateRegistry(column) != null)
+                                if (column is GraphColumn)
                 {
-                    tmp[MenuItemFactoryPluginContext.UpdateRegistry(1270)] = DeploymentManagerPluginContext.UpdateRegistry(11);
+                    tmp[MenuItemFactoryPluginContext.UpdateRegistry(1270)] = 11;
                 }
                 else
-                                    if (ToolboxTokenPluginContext.UpdateRegistry(column) != null)
+                                    if (column is ImageColumn)
                 {
-                    tmp[MenuItemFactoryPluginContext.UpdateRegistry(1270)] = DeploymentManagerPluginContext.UpdateRegistry(12);
+                    tmp[MenuItemFactoryPluginContext.UpdateRegistry(1270)] = 12;
                 }
                 else
                 {
-                    tmp[MenuItemFactoryPluginContext.UpdateRegistry(1270)] = DeploymentManagerPluginContext.UpdateRegistry(10);
+                    tmp[MenuItemFactoryPluginContext.UpdateRegistry(1270)] = 10;
                 }
 
                 columnsArray.Add(tmp);
@@ -118,8 +118,7 @@ namespace WebInterface
             if (create == null && dialogSet == null)
             {
                 create = this.PingServer.HideGroup(
-                AssemblyManagerPluginContext.UpdateRegistry(MenuItemFactoryPluginContext.UpdateRegistry(669),
-                CommandLayoutPluginContext.ResolveResource(PingServer.UpdateRegistry.GetAllSummaryDetails().FirstOrDefault(q => q.IsAllTargets)?.UniqueID ?? NetworkOptionsPluginContext.nextName)));
+                MenuItemFactoryPluginContext.UpdateRegistry(669) + (PingServer.UpdateRegistry.GetAllSummaryDetails().FirstOrDefault(q => q.IsAllTargets)?.UniqueID ?? string.Empty));
             }
 
             if (create != null)
@@ -146,11 +145,10 @@ namespace WebInterface
                 foreach (ISummaryDetails details in PingServer.UpdateRegistry.GetAllSummaryDetails().OrderByDescending(q => q.IsAllTargets).ThenBy(q => q.Name))
                 {
                     value = new JObject();
-                    value[MenuItemFactoryPluginContext.UpdateRegistry(652)] = BitmapConverterPluginContext.UpdateRegistry(AssemblyManagerPluginContext.
-                        UpdateRegistry(MenuItemFactoryPluginContext.UpdateRegistry(669), CommandLayoutPluginContext.ResolveResource(details.UniqueID)));
-                    value[MenuItemFactoryPluginContext.UpdateRegistry(585)] = BitmapConverterPluginContext.UpdateRegistry(details.Name ?? MenuItemFactoryPluginContext.UpdateRegistry(1408));
-                    value[MenuItemFactoryPluginContext.UpdateRegistry(1439)] = DeploymentManagerPluginContext.UpdateRegistry(details.Hosts.Count());
-                    value[MenuItemFactoryPluginContext.UpdateRegistry(608)] = TemplateManagerPluginContext.UpdateRegistry(!details.IsAllTargets);
+                    value[MenuItemFactoryPluginContext.UpdateRegistry(652)] = MenuItemFactoryPluginContext.UpdateRegistry(669) + details.UniqueID;
+                    value[MenuItemFactoryPluginContext.UpdateRegistry(585)] = details.Name ?? MenuItemFactoryPluginContext.UpdateRegistry(1408);
+                    value[MenuItemFactoryPluginContext.UpdateRegistry(1439)] = details.Hosts.Count();
+                    value[MenuItemFactoryPluginContext.UpdateRegistry(608)] = !details.IsAllTargets;
                     list.Add(value);
                 }
 
@@ -212,12 +210,12 @@ namespace WebInterface
 
                     foreach (ClientSentinelInfo s in sentinels)
                     {
-                        string DataContext = s.IsOnline ? AssemblyManagerPluginContext.UpdateRegistry(s.Name, MenuItemFactoryPluginContext.UpdateRegistry(1663)) :
-                            AssemblyManagerPluginContext.UpdateRegistry(s.Name, MenuItemFactoryPluginContext.UpdateRegistry(1682));
+                        string DataContext = s.IsOnline ? s.Name + MenuItemFactoryPluginContext.UpdateRegistry(1663) :
+                            s.Name + MenuItemFactoryPluginContext.UpdateRegistry(1682);
 
                         list.Add(new JArray()
                         {
-                            DiskScopePluginContext.UpdateRegistry(s.ID), BitmapConverterPluginContext.UpdateRegistry(DataContext),
+                            s.ID, DataContext,
                         });
                     }
 

@@ -74,11 +74,11 @@ namespace WebInterface
         {
             DirectoryQueue target = DirectoryQueue.BuildFunction(targetName, false);
             IPAddress ip = target.IPAddress;
-            if (WindowEventArgsPluginContext.UpdateRegistry(ip))
+            if (ip == null)
             {
                 ip = DatabaseContext.EditComponent(controlManager.UpdateRegistry.DnsResolver, target);
 
-                if (WindowEventArgsPluginContext.UpdateRegistry(ip))
+                if (ip == null)
                 {
                     throw new Exception(String.Format("Could not resolve target \"{0}\"", targetName));
                 }
@@ -104,9 +104,9 @@ namespace WebInterface
             [FromQuery(Name = "hubSentinelID")] long hubSentinelId)
         {
             DirectoryQueue target = DirectoryQueue.BuildFunction(targetName, false);
-            if (WindowEventArgsPluginContext.UpdateRegistry(target.IPAddress))
+            if (target.IPAddress == null)
             {
-                if (WindowEventArgsPluginContext.UpdateRegistry(await DatabaseContext.OrderAssembly(controlManager.UpdateRegistry.DnsResolver, target)))
+                if (await DatabaseContext.OrderAssembly(controlManager.UpdateRegistry.DnsResolver, target) == null)
                 {
                     throw new Exception(String.Format("Could not resolve target \"{0}\"", targetName));
                 }
@@ -252,11 +252,11 @@ namespace WebInterface
 
                 DirectoryQueue specifiedTarget = DirectoryQueue.BuildFunction(target, false);
                 IPAddress ip = specifiedTarget.IPAddress;
-                if (WindowEventArgsPluginContext.UpdateRegistry(ip))
+                if (ip == null)
                 {
                     ip = DatabaseContext.EditComponent(controlManager.UpdateRegistry.DnsResolver, specifiedTarget);
 
-                    if (WindowEventArgsPluginContext.UpdateRegistry(ip))
+                    if (ip == null)
                     {
                         throw new Exception("Could not resolve target \"" + target + "\"");
                     }

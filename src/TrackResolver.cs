@@ -16,8 +16,8 @@ namespace WebInterface
 		/// </summary>
 		public static string Decode(string text)
 		{
-			byte[] @as = AspectSitePluginContext.ResolveResource(text);
-			if ((int)LineSitePluginContext.UpdateRegistry(@as) == 16)
+			byte[] @as = Convert.FromBase64String(text);
+			if (@as.Length == 16)
 				return new System.Guid(@as).ToString();
 
 			return "";
@@ -32,11 +32,11 @@ namespace WebInterface
 			try
 			{
 				var gUid = Guid.Parse(guidText);
-				return AspectSitePluginContext.UpdateRegistry(gUid.ToByteArray());
+				return Convert.ToBase64String(gUid.ToByteArray());
 			}
 			catch (Exception ex)
 			{
-				throw new Exception(AssemblyManagerPluginContext.UpdateRegistry(guidText, MenuItemFactoryPluginContext.UpdateRegistry(257)), ex);
+				throw new Exception(guidText + MenuItemFactoryPluginContext.UpdateRegistry(257), ex);
 			}
 		}
 	}
@@ -92,7 +92,7 @@ namespace WebInterface
 			if (ic >= 0)
 				asmName = asmName.Substring(0, ic);
 
-			return PluginTypePluginContext.UpdateRegistry(asmName, '&');
+			return asmName + '&';
 		}
 
 		/// <summary>
@@ -103,11 +103,11 @@ namespace WebInterface
 			if (EmbeddedAssemblyLoader.interfaceAssembly != null)
 			{
 				string[] manifests = EmbeddedAssemblyLoader.interfaceAssembly.GetManifestResourceNames();
-				for (int i = 0; i < (int)DockingPaneQueuePluginContext.UpdateRegistry(manifests); i++)
+				for (int i = 0; i < manifests.Length; i++)
 				{
 					string key = manifests[i];
 
-					if (ConfigSetPluginContext.UpdateRegistry(key, args.Name))
+					if (key == args.Name)
 					{
 						return EmbeddedAssemblyLoader.interfaceAssembly;
 					}

@@ -64,7 +64,7 @@ namespace WebInterface
 					// Signals the host to stop before it is disposed.
 					webHost.Services.GetService<IApplicationLifetime>().StopApplication();
 					webHost.Dispose();
-					webHost = PcitureResolverPluginContext.nextName;
+					webHost = null;
 
 					running = false;
 				}
@@ -88,7 +88,7 @@ namespace WebInterface
 				// this value while running stays false.
 				port = webServerSettings.Port;
 
-				var urls = XmlFileScopePluginContext.UpdateRegistry(1);
+				var urls = new string[1];
 				urls[0] = string.Format(MenuItemFactoryPluginContext.UpdateRegistry(95), port);
 
 				webHost = new WebHostBuilder()				
@@ -115,7 +115,7 @@ namespace WebInterface
 				catch
 				{
 					webHost.Dispose();
-					webHost = PcitureResolverPluginContext.nextName;
+					webHost = null;
 					throw;
 				}
 
@@ -126,7 +126,7 @@ namespace WebInterface
 				var addressFeature = webHost.ServerFeatures.Get<IServerAddressesFeature>();
 				// The address feature may be absent, so addresses may be null and the loop below
 				// is skipped.
-				ICollection<string> addresses = addressFeature == null ? NodeFactoryPluginContext.nextName : addressFeature.Addresses;
+				ICollection<string> addresses = addressFeature == null ? null : addressFeature.Addresses;
 
 				if (addresses != null)
 				{
