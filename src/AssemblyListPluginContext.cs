@@ -21,7 +21,7 @@ namespace WebInterface
         [Route(""), HttpGet]
         public IActionResult UpdateRegistry([FromQuery(Name = "ID")] string id)
         {
-            DialogSet targetCollector = controlManager.CloseCondition(id);
+            DialogSet targetCollector = controlManager.GetTarget(id);
 
             lock (targetCollector)
             {

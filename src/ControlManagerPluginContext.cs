@@ -32,42 +32,42 @@ namespace WebInterface
         IBaseConfiguration[] configurations;
         SettingStorage settings;
 
-        public Dictionary<string, DialogSet> nextName = new Dictionary<string, DialogSet>();
+        public Dictionary<string, DialogSet> targets = new Dictionary<string, DialogSet>();
         /// <summary>
-        /// ClearAddin removes entries by their UniqueID, so entries are expected to be keyed by
-        /// that same UniqueID.
+        /// OnSummaryListUpdated removes entries by their UniqueID, so entries are expected to be keyed
+        /// by that same UniqueID.
         /// </summary>
-        public Dictionary<string, DeploymentEventArgs> j = new Dictionary<string, DeploymentEventArgs>();
+        public Dictionary<string, DeploymentEventArgs> summaries = new Dictionary<string, DeploymentEventArgs>();
 
-        readonly ErrorReporter pictureHelper;
+        readonly ErrorReporter errorReporter;
 
-        public ControlManagerPluginContext(ServerConnection connection, SettingStorage settings, ErrorReporter pictureHelper)
+        public ControlManagerPluginContext(ServerConnection connection, SettingStorage settings, ErrorReporter errorReporter)
         {
-            this.pictureHelper = pictureHelper;
+            this.errorReporter = errorReporter;
             this.Connection = connection;
             this.SettingStorage = settings;
             // Handlers are attached before the column definitions load, so a settings change
-            // raised during loading already reaches OrderAssembly.
+            // raised during loading already reaches OnSettingsChanged.
             this.Init();
         }
 
         public WindowHelper TargetColDefs { get { return targetColDefs; } private set { targetColDefs = value; } }
         public WindowHelper SummaryColDefs { get { return summaryColDefs; } private set { summaryColDefs = value; } }
-        public PartitionEditor UpdateRegistry { get { return (PartitionEditor)Connection.PingServer; } }
+        public PartitionEditor Server { get { return (PartitionEditor)Connection.PingServer; } }
         public ServerConnection Connection { get { return connection; } private set { connection = value; } }
         public IBaseConfiguration[] Configurations { get { return configurations; } private set { configurations = value; } }
         public SettingStorage SettingStorage { get { return settings; } private set { settings = value; } }
 
-        void ResolveResource(Exception exception)
+        void ReportError(Exception exception)
         {
-            pictureHelper.Report(exception);
+            errorReporter.Report(exception);
         }
 
         void Init()
         {
 
-            Connection.PingServer.SettingsChangedEvent += OrderAssembly;
-            Connection.PingServer.SummaryListUpdated += ClearAddin;
+            Connection.PingServer.SettingsChangedEvent += OnSettingsChanged;
+            Connection.PingServer.SummaryListUpdated += OnSummaryListUpdated;
 
             TargetColDefs = (WindowHelper)Connection.TargetColumnDefs.ResolveResource();
 
@@ -92,36 +92,36 @@ namespace WebInterface
         /// Reloads the configurations and rebuilds the display settings of every cached view under
         /// one lock, so both maps see the same configuration set.
         /// </summary>
-        void OrderAssembly(ISettingsChangedEventArgs e)
+        void OnSettingsChanged(ISettingsChangedEventArgs e)
         {
-            lock (UpdateRegistry)
+            lock (Server)
             {
-                Configurations = UpdateRegistry.GetConfigurations();
-                foreach (DeploymentEventArgs Args in j.Values.Select(q => q)) ((MemoryDictionary)Args).nextName = PrintProject(((MemoryDictionary)Args).UpdateRegistry());
-                foreach (DialogSet Project in nextName.Select(q => q.Value)) ((MemoryDictionary)Project).nextName = PrintProject(((MemoryDictionary)Project).UpdateRegistry());
+                Configurations = Server.GetConfigurations();
+                foreach (DeploymentEventArgs summary in summaries.Values) ((MemoryDictionary)summary).nextName = GetDisplaySettings(((MemoryDictionary)summary).UpdateRegistry());
+                foreach (DialogSet target in targets.Values) ((MemoryDictionary)target).nextName = GetDisplaySettings(((MemoryDictionary)target).UpdateRegistry());
             }
         }
 
         /// <summary>
-        /// Drops cached views in j whose summary no longer appears in the server's summary list.
+        /// Drops the cached summary views whose summary no longer appears in the server's summary list.
         /// </summary>
-        void ClearAddin()
+        void OnSummaryListUpdated()
         {
-            List<ISummaryDetails> details = UpdateRegistry.GetAllSummaryDetails();
+            List<ISummaryDetails> details = Server.GetAllSummaryDetails();
 
-            List<string> orphanedArgs = new List<string>();
+            List<string> orphanedSummaries = new List<string>();
 
-            foreach (DeploymentEventArgs Args in j.Values)
+            foreach (DeploymentEventArgs summary in summaries.Values)
             {
-                if (details.FirstOrDefault(q => q.UniqueID == Args.UniqueID) == null)
-                    orphanedArgs.Add(Args.UniqueID);
+                if (details.FirstOrDefault(q => q.UniqueID == summary.UniqueID) == null)
+                    orphanedSummaries.Add(summary.UniqueID);
             }
 
             // Removal happens in a second pass because removing from a dictionary while
             // enumerating it throws InvalidOperationException.
-            foreach (string orphan in orphanedArgs)
+            foreach (string orphan in orphanedSummaries)
             {
-                bool removed = j.Remove(orphan);
+                summaries.Remove(orphan);
             }
         }
 
@@ -131,7 +131,7 @@ namespace WebInterface
         /// Otherwise int.Parse or the index throws. A null host is reported as an exception that
         /// quotes the path.
         /// </summary>
-        public IHost BuildFunction(DialogSet dialogSet, string path)
+        public IHost GetHost(DialogSet dialogSet, string path)
         {
             string[] pathParts = path.Split(new string[] { MenuItemFactoryPluginContext.UpdateRegistry(448) }, StringSplitOptions.RemoveEmptyEntries);
 
@@ -156,14 +156,14 @@ namespace WebInterface
         }
 
         /// <summary>
-        /// Returns the display settings of the configuration whose ID matches groupName, or the
-        /// defaults when none matches. Configurations are loaded on first use if no settings change
-        /// has filled them yet.
+        /// Returns the display settings of the configuration whose ID matches configurationID, or
+        /// the defaults when none matches. Configurations are loaded on first use if no settings
+        /// change has filled them yet.
         /// </summary>
-        DisplaySettings PrintProject(string groupName)
+        DisplaySettings GetDisplaySettings(string configurationID)
         {
-            IBaseConfiguration[] configurations = Configurations ?? (Configurations = UpdateRegistry.GetConfigurations());
-            int index = Array.FindIndex(configurations, q => q.ID == groupName);
+            IBaseConfiguration[] configurations = Configurations ?? (Configurations = Server.GetConfigurations());
+            int index = Array.FindIndex(configurations, q => q.ID == configurationID);
             DisplaySettings display = DisplaySettings.GetDefaults();
             if (index >= 0)
             {
@@ -177,30 +177,30 @@ namespace WebInterface
         /// Returns the view of the trace that the collector ID or host path names, made and cached
         /// on first use. Throws TargetNotFoundException when the server has no such trace.
         /// </summary>
-        public DialogSet CloseCondition(string id)
+        public DialogSet GetTarget(string id)
         {
             string collectorID = id.Split(new string[] { MenuItemFactoryPluginContext.UpdateRegistry(448) }, StringSplitOptions.RemoveEmptyEntries)[0];
 
-            lock (UpdateRegistry)
+            lock (Server)
             {
                 DialogSet dialogSet;
-                if (nextName.TryGetValue(collectorID, out dialogSet))
+                if (targets.TryGetValue(collectorID, out dialogSet))
                 {
                     return dialogSet;
                 }
 
-                ICollector collector = UpdateRegistry.GetCollectorByID(collectorID);
+                ICollector collector = Server.GetCollectorByID(collectorID);
                 if (collector == null)
                 {
                     throw new TargetNotFoundException(string.Format("Target \"{0}\" not found", id));
                 }
 
-                dialogSet = new DialogSet(UpdateRegistry, Connection.LicenseService,
+                dialogSet = new DialogSet(Server, Connection.LicenseService,
                     DisplaySettings.GetDefaults(), GeneralSettings.GetDefaults(), TargetColDefs.EditComponent(),
                     new DialogToken((action, delay) => action()));
                 dialogSet.EnableMenuItem(collector, true);
-                ((MemoryDictionary)dialogSet).nextName = PrintProject(((MemoryDictionary)dialogSet).UpdateRegistry());
-                nextName[dialogSet.CollectorID] = dialogSet;
+                ((MemoryDictionary)dialogSet).nextName = GetDisplaySettings(((MemoryDictionary)dialogSet).UpdateRegistry());
+                targets[dialogSet.CollectorID] = dialogSet;
                 return dialogSet;
             }
         }
@@ -209,38 +209,38 @@ namespace WebInterface
         /// Returns the view of the summary that id ("e" and its UniqueID) names, made and cached on
         /// first use; null when the server does not list that summary.
         /// </summary>
-        public DeploymentEventArgs HideGroup(string id)
+        public DeploymentEventArgs GetSummary(string id)
         {
             string uniqueID = id.Substring(1);
 
-            lock (UpdateRegistry)
+            lock (Server)
             {
                 DeploymentEventArgs summary;
-                if (j.TryGetValue(uniqueID, out summary))
+                if (summaries.TryGetValue(uniqueID, out summary))
                 {
                     return summary;
                 }
 
-                if (UpdateRegistry.GetAllSummaryDetails().FirstOrDefault(q => q.UniqueID == uniqueID) == null)
+                if (Server.GetAllSummaryDetails().FirstOrDefault(q => q.UniqueID == uniqueID) == null)
                 {
                     return null;
                 }
 
-                summary = new DeploymentEventArgs(UpdateRegistry, uniqueID, SummaryColDefs.EditComponent());
-                ((MemoryDictionary)summary).nextName = PrintProject(((MemoryDictionary)summary).UpdateRegistry());
-                j[summary.UniqueID] = summary;
+                summary = new DeploymentEventArgs(Server, uniqueID, SummaryColDefs.EditComponent());
+                ((MemoryDictionary)summary).nextName = GetDisplaySettings(((MemoryDictionary)summary).UpdateRegistry());
+                summaries[summary.UniqueID] = summary;
                 return summary;
             }
         }
 
         void CleanNetwork(Exception exception)
         {
-            ResolveResource(exception);
+            ReportError(exception);
         }
 
         void TogglePane(Exception exception)
         {
-            ResolveResource(exception);
+            ReportError(exception);
         }
     }
 }

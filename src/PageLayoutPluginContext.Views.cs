@@ -13,16 +13,16 @@ namespace WebInterface
         /// </summary>
         void BuildFunction(DialogSet dialogSet, DeploymentEventArgs create, HttpRequest request)
         {
-            lock (PingServer.UpdateRegistry)
+            lock (PingServer.Server)
             {
-                if (dialogSet != null && !PingServer.nextName.ContainsKey(dialogSet.CollectorID))
+                if (dialogSet != null && !PingServer.targets.ContainsKey(dialogSet.CollectorID))
                 {
-                    PingServer.nextName.Add(dialogSet.CollectorID, dialogSet);
+                    PingServer.targets.Add(dialogSet.CollectorID, dialogSet);
                 }
 
-                if (create != null && !PingServer.j.ContainsKey(create.UniqueID))
+                if (create != null && !PingServer.summaries.ContainsKey(create.UniqueID))
                 {
-                    PingServer.j.Add(create.UniqueID, create);
+                    PingServer.summaries.Add(create.UniqueID, create);
                 }
             }
         }

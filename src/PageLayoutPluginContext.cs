@@ -117,8 +117,8 @@ namespace WebInterface
             // fallback ID when no summary is marked all-targets.
             if (create == null && dialogSet == null)
             {
-                create = this.PingServer.HideGroup(
-                MenuItemFactoryPluginContext.UpdateRegistry(669) + (PingServer.UpdateRegistry.GetAllSummaryDetails().FirstOrDefault(q => q.IsAllTargets)?.UniqueID ?? string.Empty));
+                create = this.PingServer.GetSummary(
+                MenuItemFactoryPluginContext.UpdateRegistry(669) + (PingServer.Server.GetAllSummaryDetails().FirstOrDefault(q => q.IsAllTargets)?.UniqueID ?? string.Empty));
             }
 
             if (create != null)
@@ -142,7 +142,7 @@ namespace WebInterface
 
                 // All-targets summaries come first, then the rest by name. The final flag is true
                 // for every summary except all-targets ones.
-                foreach (ISummaryDetails details in PingServer.UpdateRegistry.GetAllSummaryDetails().OrderByDescending(q => q.IsAllTargets).ThenBy(q => q.Name))
+                foreach (ISummaryDetails details in PingServer.Server.GetAllSummaryDetails().OrderByDescending(q => q.IsAllTargets).ThenBy(q => q.Name))
                 {
                     value = new JObject();
                     value[MenuItemFactoryPluginContext.UpdateRegistry(652)] = MenuItemFactoryPluginContext.UpdateRegistry(669) + details.UniqueID;
@@ -177,7 +177,7 @@ namespace WebInterface
 
             if (request.Query[MenuItemFactoryPluginContext.UpdateRegistry(1563)].Any())
             {
-                IBaseConfiguration[] configurations = PingServer.UpdateRegistry.GetConfigurations();
+                IBaseConfiguration[] configurations = PingServer.Server.GetConfigurations();
                 JArray array = new JArray();
                 // Each configuration becomes a two-element array of ID and name, in the order the
                 // server returns them.
@@ -197,7 +197,7 @@ namespace WebInterface
                 // .Result blocks this request thread until the task finishes, and a failure
                 // arrives wrapped in AggregateException. A null result leaves the whole section
                 // out of the response.
-                var sentinels = PingServer.UpdateRegistry.GetSentinels().Result;
+                var sentinels = PingServer.Server.GetSentinels().Result;
                 if (sentinels != null)
                 {
                     JArray list = new JArray();

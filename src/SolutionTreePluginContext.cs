@@ -36,11 +36,11 @@ namespace WebInterface
             {
                 if (id.StartsWith("e"))
                 {
-                    updatedDeployment = controlManager.HideGroup(id);
+                    updatedDeployment = controlManager.GetSummary(id);
                 }
                 else
                 {
-                    targetCollector = controlManager.CloseCondition(id);
+                    targetCollector = controlManager.GetTarget(id);
                 }
             }
 
@@ -56,17 +56,17 @@ namespace WebInterface
 
             if (!String.IsNullOrEmpty(addHostId))
             {
-                currentSummary = controlManager.CloseCondition(addHostId);
-                addHost = controlManager.BuildFunction(currentSummary, addHostId);
+                currentSummary = controlManager.GetTarget(addHostId);
+                addHost = controlManager.GetHost(currentSummary, addHostId);
             }
 
-            ISummary newSummary = controlManager.UpdateRegistry.CreateNewSummary(selectedSummaryName);
+            ISummary newSummary = controlManager.Server.CreateNewSummary(selectedSummaryName);
             if (addHost != null)
             {
                 newSummary.AddHost(currentSummary.CollectorID, addHost.HostID);
             }
 
-            return pageLayout.ClearAddin(null, controlManager.HideGroup("e" + newSummary.UniqueID), base.Request);
+            return pageLayout.ClearAddin(null, controlManager.GetSummary("e" + newSummary.UniqueID), base.Request);
         }
 
         [Route("newtarget"), HttpGet]
@@ -76,7 +76,7 @@ namespace WebInterface
             IPAddress ip = target.IPAddress;
             if (ip == null)
             {
-                ip = DatabaseContext.EditComponent(controlManager.UpdateRegistry.DnsResolver, target);
+                ip = DatabaseContext.EditComponent(controlManager.Server.DnsResolver, target);
 
                 if (ip == null)
                 {
@@ -84,10 +84,10 @@ namespace WebInterface
                 }
             }
 
-            string targetID = controlManager.UpdateRegistry.CreateNewTrace(
+            string targetID = controlManager.Server.CreateNewTrace(
                 target.EditComponent, ip, target.Hostname, null, TimeSpan.Zero, null, true);
-            ICollector collector = controlManager.UpdateRegistry.GetCollectorByID(targetID);
-            DialogSet targetCollector = new DialogSet(controlManager.UpdateRegistry, controlManager.Connection.LicenseService,
+            ICollector collector = controlManager.Server.GetCollectorByID(targetID);
+            DialogSet targetCollector = new DialogSet(controlManager.Server, controlManager.Connection.LicenseService,
                 DisplaySettings.GetDefaults(), GeneralSettings.GetDefaults(), controlManager.TargetColDefs.EditComponent(),
                 new DialogToken((action, delay) => action()));
 
@@ -106,7 +106,7 @@ namespace WebInterface
             DirectoryQueue target = DirectoryQueue.BuildFunction(targetName, false);
             if (target.IPAddress == null)
             {
-                if (await DatabaseContext.OrderAssembly(controlManager.UpdateRegistry.DnsResolver, target) == null)
+                if (await DatabaseContext.OrderAssembly(controlManager.Server.DnsResolver, target) == null)
                 {
                     throw new Exception(String.Format("Could not resolve target \"{0}\"", targetName));
                 }
@@ -115,16 +115,16 @@ namespace WebInterface
             string targetID = String.Empty;
             if (interval.HasValue)
             {
-                targetID = await controlManager.UpdateRegistry.CreateNewTraceOnSentinel(
+                targetID = await controlManager.Server.CreateNewTraceOnSentinel(
                     target.EditComponent, configurationId, TimeSpan.FromSeconds(interval.Value), hubSentinelId, false);
             }
             else
             {
-                targetID = await controlManager.UpdateRegistry.CreateNewTraceOnSentinel(
-                    target.EditComponent, configurationId, controlManager.UpdateRegistry.DefaultTraceInterval, hubSentinelId, false);
+                targetID = await controlManager.Server.CreateNewTraceOnSentinel(
+                    target.EditComponent, configurationId, controlManager.Server.DefaultTraceInterval, hubSentinelId, false);
             }
-            ICollector collector = controlManager.UpdateRegistry.GetCollectorByID(targetID);
-            DialogSet targetCollector = new DialogSet(controlManager.UpdateRegistry, controlManager.Connection.LicenseService,
+            ICollector collector = controlManager.Server.GetCollectorByID(targetID);
+            DialogSet targetCollector = new DialogSet(controlManager.Server, controlManager.Connection.LicenseService,
                 DisplaySettings.GetDefaults(), GeneralSettings.GetDefaults(), controlManager.TargetColDefs.EditComponent(),
                 new DialogToken((action, delay) => action()));
 
@@ -142,11 +142,11 @@ namespace WebInterface
             if (!String.IsNullOrEmpty(hostId))
             {
                 addHost = null;
-                addCollector = controlManager.CloseCondition(hostId);
-                addHost = controlManager.BuildFunction(addCollector, hostId);
+                addCollector = controlManager.GetTarget(hostId);
+                addHost = controlManager.GetHost(addCollector, hostId);
             }
 
-            DeploymentEventArgs updatedSummary = controlManager.HideGroup(summaryId);
+            DeploymentEventArgs updatedSummary = controlManager.GetSummary(summaryId);
 
             if (addHost != null)
             {
@@ -169,11 +169,11 @@ namespace WebInterface
 
             if (!String.IsNullOrEmpty(hostId))
             {
-                removeCollector = controlManager.CloseCondition(hostId);
-                removeHost = controlManager.BuildFunction(removeCollector, hostId);
+                removeCollector = controlManager.GetTarget(hostId);
+                removeHost = controlManager.GetHost(removeCollector, hostId);
             }
 
-            DeploymentEventArgs updatedSummary = controlManager.HideGroup(summaryId);
+            DeploymentEventArgs updatedSummary = controlManager.GetSummary(summaryId);
 
             if (removeHost != null)
             {
@@ -191,7 +191,7 @@ namespace WebInterface
         [Route("renamesummary"), HttpGet]
         public IActionResult BuildFunction([FromQuery(Name = "name")] string name, [FromQuery(Name = "ID")] string summaryId)
         {
-            DeploymentEventArgs updatedSummary = controlManager.HideGroup(summaryId);
+            DeploymentEventArgs updatedSummary = controlManager.GetSummary(summaryId);
             updatedSummary.Name = name;
 
             return pageLayout.ClearAddin(null, updatedSummary, base.Request);
@@ -200,11 +200,11 @@ namespace WebInterface
         [Route("closesummary"), HttpGet]
         public IActionResult HideGroup([FromQuery(Name = "ID")] string summaryId)
         {
-            DeploymentEventArgs deleteSummary = controlManager.HideGroup(summaryId);
+            DeploymentEventArgs deleteSummary = controlManager.GetSummary(summaryId);
 
             if (deleteSummary != null)
             {
-                controlManager.UpdateRegistry.DeleteSummary(deleteSummary.UniqueID);
+                controlManager.Server.DeleteSummary(deleteSummary.UniqueID);
             }
 
             return pageLayout.ClearAddin(null, null, base.Request);
@@ -216,7 +216,7 @@ namespace WebInterface
             DialogSet pausedCollector = null;
             if (!String.IsNullOrEmpty(id))
             {
-                pausedCollector = controlManager.CloseCondition(id);
+                pausedCollector = controlManager.GetTarget(id);
                 pausedCollector.SelectStore();
             }
 
@@ -229,7 +229,7 @@ namespace WebInterface
             DialogSet resumedCollector = null;
             if (!String.IsNullOrEmpty(id))
             {
-                resumedCollector = controlManager.CloseCondition(id);
+                resumedCollector = controlManager.GetTarget(id);
                 resumedCollector.Exit();
             }
 
@@ -242,10 +242,10 @@ namespace WebInterface
             DialogSet currentCollector = null;
             if (!String.IsNullOrEmpty(id))
             {
-                currentCollector = controlManager.CloseCondition(id);
+                currentCollector = controlManager.GetTarget(id);
 
                 string target = currentCollector.OriginalTarget;
-                controlManager.nextName.Remove(currentCollector.CollectorID);
+                controlManager.targets.Remove(currentCollector.CollectorID);
                 currentCollector.HideImage(true);
 
                 currentCollector = null;
@@ -254,7 +254,7 @@ namespace WebInterface
                 IPAddress ip = specifiedTarget.IPAddress;
                 if (ip == null)
                 {
-                    ip = DatabaseContext.EditComponent(controlManager.UpdateRegistry.DnsResolver, specifiedTarget);
+                    ip = DatabaseContext.EditComponent(controlManager.Server.DnsResolver, specifiedTarget);
 
                     if (ip == null)
                     {
@@ -262,17 +262,17 @@ namespace WebInterface
                     }
                 }
 
-                string targetID = controlManager.UpdateRegistry.CreateNewTrace(specifiedTarget.EditComponent,
+                string targetID = controlManager.Server.CreateNewTrace(specifiedTarget.EditComponent,
                     ip, specifiedTarget.Hostname, null, TimeSpan.Zero, null, true);
 
-                ICollector collector = controlManager.UpdateRegistry.GetCollectorByID(targetID);
-                currentCollector = new DialogSet(controlManager.UpdateRegistry, controlManager.Connection.LicenseService,
+                ICollector collector = controlManager.Server.GetCollectorByID(targetID);
+                currentCollector = new DialogSet(controlManager.Server, controlManager.Connection.LicenseService,
                     DisplaySettings.GetDefaults(), GeneralSettings.GetDefaults(), controlManager.TargetColDefs.EditComponent(),
                     new DialogToken((action, delay) => action()));
 
                 currentCollector.EnableMenuItem(collector, true);
 
-                controlManager.nextName.Add(currentCollector.CollectorID, currentCollector);
+                controlManager.targets.Add(currentCollector.CollectorID, currentCollector);
                 return pageLayout.ClearAddin(currentCollector, null, base.Request);
             }
 
@@ -286,10 +286,10 @@ namespace WebInterface
 
             if (!String.IsNullOrEmpty(id))
             {
-                removeCollector = controlManager.CloseCondition(id);
+                removeCollector = controlManager.GetTarget(id);
 
                 string target = removeCollector.OriginalTarget;
-                bool removedWindow = controlManager.nextName.Remove(removeCollector.CollectorID);
+                bool removedWindow = controlManager.targets.Remove(removeCollector.CollectorID);
                 removeCollector.HideImage(true);
 
                 removeCollector = null;

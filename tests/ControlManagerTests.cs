@@ -35,11 +35,11 @@ public class ControlManagerTests
         PartitionEditor server = connection.PingServer;
         string traceID = server.CreateNewTrace("host", IPAddress.Loopback, "host", "c1", TimeSpan.Zero, null, true);
         // As resettrace caches a view it made.
-        DialogSet target = new DialogSet(manager.UpdateRegistry, connection.LicenseService, DisplaySettings.GetDefaults(),
+        DialogSet target = new DialogSet(manager.Server, connection.LicenseService, DisplaySettings.GetDefaults(),
             GeneralSettings.GetDefaults(), manager.TargetColDefs.EditComponent(), new DialogToken((action, delay) => action()));
         target.EnableMenuItem(server.GetCollectorByID(traceID), true);
-        manager.nextName.Add(target.CollectorID, target);
-        DeploymentEventArgs summary = manager.HideGroup("e" + server.CreateNewSummary("summary").UniqueID);
+        manager.targets.Add(target.CollectorID, target);
+        DeploymentEventArgs summary = manager.GetSummary("e" + server.CreateNewSummary("summary").UniqueID);
         DisplaySettings before = summary.nextName;
 
         server.SetConfigurations(new TraceConfiguration("c0", "other"), new TraceConfiguration("c1", "one"));
@@ -54,23 +54,23 @@ public class ControlManagerTests
     {
         ISummary kept = connection.PingServer.CreateNewSummary("kept");
         ISummary deleted = connection.PingServer.CreateNewSummary("deleted");
-        manager.HideGroup("e" + kept.UniqueID);
-        manager.HideGroup("e" + deleted.UniqueID);
+        manager.GetSummary("e" + kept.UniqueID);
+        manager.GetSummary("e" + deleted.UniqueID);
 
         connection.PingServer.DeleteSummary(deleted.UniqueID);
 
-        Assert.Equal(new[] { kept.UniqueID }, manager.j.Keys);
+        Assert.Equal(new[] { kept.UniqueID }, manager.summaries.Keys);
     }
 
     [Fact]
-    public void HideGroupCachesTheViewOfAListedSummaryOnly()
+    public void GetSummaryCachesTheViewOfAListedSummaryOnly()
     {
         ISummary listed = connection.PingServer.CreateNewSummary("listed");
 
-        DeploymentEventArgs view = manager.HideGroup("e" + listed.UniqueID);
+        DeploymentEventArgs view = manager.GetSummary("e" + listed.UniqueID);
 
         Assert.Equal("listed", view.Name);
-        Assert.Same(view, manager.HideGroup("e" + listed.UniqueID));
-        Assert.Null(manager.HideGroup("eunlisted"));
+        Assert.Same(view, manager.GetSummary("e" + listed.UniqueID));
+        Assert.Null(manager.GetSummary("eunlisted"));
     }
 }

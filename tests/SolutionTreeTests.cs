@@ -31,6 +31,6 @@ public class SolutionTreeTests
         await Assert.ThrowsAsync<TypeInitializationException>(() => controller.OrderAssembly("c1", null, "127.0.0.1", 7));
 
         Assert.Equal(new[] { TimeSpan.FromSeconds(2.5), TimeSpan.FromSeconds(3) },
-            manager.nextName.Values.Select(q => connection.PingServer.GetCollectorByID(q.CollectorID).Interval).OrderBy(q => q));
+            manager.targets.Values.Select(q => connection.PingServer.GetCollectorByID(q.CollectorID).Interval).OrderBy(q => q));
     }
 }
