@@ -11,18 +11,18 @@ namespace WebInterface
         /// Caches the given views that the ControlManager does not hold yet, so that later requests
         /// and settings changes reach the view that newtarget or newtargetwithagent made.
         /// </summary>
-        void BuildFunction(DialogSet dialogSet, DeploymentEventArgs create, HttpRequest request)
+        void CacheViews(DialogSet dialogSet, DeploymentEventArgs summary, HttpRequest request)
         {
-            lock (PingServer.Server)
+            lock (controlManager.Server)
             {
-                if (dialogSet != null && !PingServer.targets.ContainsKey(dialogSet.CollectorID))
+                if (dialogSet != null && !controlManager.targets.ContainsKey(dialogSet.CollectorID))
                 {
-                    PingServer.targets.Add(dialogSet.CollectorID, dialogSet);
+                    controlManager.targets.Add(dialogSet.CollectorID, dialogSet);
                 }
 
-                if (create != null && !PingServer.summaries.ContainsKey(create.UniqueID))
+                if (summary != null && !controlManager.summaries.ContainsKey(summary.UniqueID))
                 {
-                    PingServer.summaries.Add(create.UniqueID, create);
+                    controlManager.summaries.Add(summary.UniqueID, summary);
                 }
             }
         }
@@ -30,15 +30,15 @@ namespace WebInterface
         /// <summary>
         /// The summary view's ID, as the requests take it, and its name.
         /// </summary>
-        JToken UpdateRegistry(DeploymentEventArgs create)
+        JToken SummaryView(DeploymentEventArgs summary)
         {
-            return View("e" + create.UniqueID, create.Name);
+            return View("e" + summary.UniqueID, summary.Name);
         }
 
         /// <summary>
         /// The target view's ID and name.
         /// </summary>
-        JToken ResolveResource(DialogSet dialogSet)
+        JToken TargetView(DialogSet dialogSet)
         {
             return View(dialogSet.CollectorID, dialogSet.TargetHost.PreferredName);
         }
@@ -46,13 +46,13 @@ namespace WebInterface
         /// <summary>
         /// The hosts of the summary view, else of the target view, each as its host path and name.
         /// </summary>
-        JToken OrderAssembly(DialogSet dialogSet, DeploymentEventArgs create)
+        JToken HostsView(DialogSet dialogSet, DeploymentEventArgs summary)
         {
             JArray hosts = new JArray();
 
-            if (create != null)
+            if (summary != null)
             {
-                foreach (IHost host in create.Hosts)
+                foreach (IHost host in summary.Hosts)
                 {
                     hosts.Add(HostView(host));
                 }

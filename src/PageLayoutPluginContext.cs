@@ -16,11 +16,11 @@ namespace WebInterface
 {
     partial class PageLayoutPluginContext
     {
-        private readonly ControlManagerPluginContext PingServer;
+        private readonly ControlManagerPluginContext controlManager;
 
-        public PageLayoutPluginContext(ControlManagerPluginContext PingServer)
+        public PageLayoutPluginContext(ControlManagerPluginContext controlManager)
         {
-            this.PingServer = PingServer;
+            this.controlManager = controlManager;
         }
 
         /// <summary>
@@ -28,7 +28,7 @@ namespace WebInterface
         /// The type code is taken from the first helper that returns non-null, and 10 is used when
         /// none does.
         /// </summary>
-        JArray GetCommand(WindowHelper colDefs)
+        JArray GetColumns(WindowHelper colDefs)
         {
             JArray columnsArray = new JArray();
 
@@ -90,11 +90,11 @@ namespace WebInterface
 
         /// <summary>
         /// Wraps the built JSON in a response whose status is always 200; errors surface only as
-        /// exceptions from CloseCondition.
+        /// exceptions from CreateResponse.
         /// </summary>
-        public ContentResult ClearAddin(DialogSet dialogSet, DeploymentEventArgs create, HttpRequest request)
+        public ContentResult CreateResult(DialogSet dialogSet, DeploymentEventArgs summary, HttpRequest request)
         {
-            JObject response = CloseCondition(dialogSet, create, request);
+            JObject response = CreateResponse(dialogSet, summary, request);
 
             return new ContentResult()
             {
@@ -108,31 +108,31 @@ namespace WebInterface
         /// Each optional section is added only when its query parameter is present. Absent
         /// parameters yield empty values and Any() is false.
         /// </summary>
-        public JObject CloseCondition(DialogSet dialogSet, DeploymentEventArgs create, HttpRequest request)
+        public JObject CreateResponse(DialogSet dialogSet, DeploymentEventArgs summary, HttpRequest request)
         {
-            BuildFunction(dialogSet, create, request);
+            CacheViews(dialogSet, summary, request);
 
-            JObject group = new JObject();
+            JObject response = new JObject();
             // With neither view given, a view is created for the all-targets summary, or for the
             // fallback ID when no summary is marked all-targets.
-            if (create == null && dialogSet == null)
+            if (summary == null && dialogSet == null)
             {
-                create = this.PingServer.GetSummary(
-                MenuItemFactoryPluginContext.UpdateRegistry(669) + (PingServer.Server.GetAllSummaryDetails().FirstOrDefault(q => q.IsAllTargets)?.UniqueID ?? string.Empty));
+                summary = this.controlManager.GetSummary(
+                MenuItemFactoryPluginContext.UpdateRegistry(669) + (controlManager.Server.GetAllSummaryDetails().FirstOrDefault(q => q.IsAllTargets)?.UniqueID ?? string.Empty));
             }
 
-            if (create != null)
+            if (summary != null)
             {
-                create.SplitAddin();
-                group[MenuItemFactoryPluginContext.UpdateRegistry(1362)] = UpdateRegistry(create);
+                summary.SplitAddin();
+                response[MenuItemFactoryPluginContext.UpdateRegistry(1362)] = SummaryView(summary);
             }
 
-            // Written after the create entry under the same key, so when both views are given the
+            // Written after the summary entry under the same key, so when both views are given the
             // dialog set's data wins.
             if (dialogSet != null)
             {
                 dialogSet.TraceGraphViewModel.InsertProcess();
-                group[MenuItemFactoryPluginContext.UpdateRegistry(1362)] = ResolveResource(dialogSet);
+                response[MenuItemFactoryPluginContext.UpdateRegistry(1362)] = TargetView(dialogSet);
             }
 
             if (request.Query[MenuItemFactoryPluginContext.UpdateRegistry(1389)].Any())
@@ -142,7 +142,7 @@ namespace WebInterface
 
                 // All-targets summaries come first, then the rest by name. The final flag is true
                 // for every summary except all-targets ones.
-                foreach (ISummaryDetails details in PingServer.Server.GetAllSummaryDetails().OrderByDescending(q => q.IsAllTargets).ThenBy(q => q.Name))
+                foreach (ISummaryDetails details in controlManager.Server.GetAllSummaryDetails().OrderByDescending(q => q.IsAllTargets).ThenBy(q => q.Name))
                 {
                     value = new JObject();
                     value[MenuItemFactoryPluginContext.UpdateRegistry(652)] = MenuItemFactoryPluginContext.UpdateRegistry(669) + details.UniqueID;
@@ -152,32 +152,32 @@ namespace WebInterface
                     list.Add(value);
                 }
 
-                group[MenuItemFactoryPluginContext.UpdateRegistry(1389)] = list;
+                response[MenuItemFactoryPluginContext.UpdateRegistry(1389)] = list;
             }
 
             if (request.Query[MenuItemFactoryPluginContext.UpdateRegistry(1462)].Any() || request.Query[MenuItemFactoryPluginContext.UpdateRegistry(1477)].Any())
             {
-                // Either of the two parameters requests column definitions, and create's columns
+                // Either of the two parameters requests column definitions, and summary's columns
                 // take precedence over the dialog set's.
-                if (create != null)
+                if (summary != null)
                 {
-                    group[MenuItemFactoryPluginContext.UpdateRegistry(1504)] = GetCommand(((MemoryDictionary)create).ColDefs);
+                    response[MenuItemFactoryPluginContext.UpdateRegistry(1504)] = GetColumns(((MemoryDictionary)summary).ColDefs);
                 }
                 else
                         if (dialogSet != null)
                 {
-                    group[MenuItemFactoryPluginContext.UpdateRegistry(1504)] = GetCommand(((MemoryDictionary)dialogSet).ColDefs);
+                    response[MenuItemFactoryPluginContext.UpdateRegistry(1504)] = GetColumns(((MemoryDictionary)dialogSet).ColDefs);
                 }
             }
 
             if (request.Query[MenuItemFactoryPluginContext.UpdateRegistry(1529)].Any())
             {
-                group[MenuItemFactoryPluginContext.UpdateRegistry(1552)] = OrderAssembly(dialogSet, create);
+                response[MenuItemFactoryPluginContext.UpdateRegistry(1552)] = HostsView(dialogSet, summary);
             }
 
             if (request.Query[MenuItemFactoryPluginContext.UpdateRegistry(1563)].Any())
             {
-                IBaseConfiguration[] configurations = PingServer.Server.GetConfigurations();
+                IBaseConfiguration[] configurations = controlManager.Server.GetConfigurations();
                 JArray array = new JArray();
                 // Each configuration becomes a two-element array of ID and name, in the order the
                 // server returns them.
@@ -189,7 +189,7 @@ namespace WebInterface
                     });
                 }
 
-                group[MenuItemFactoryPluginContext.UpdateRegistry(1590)] = array;
+                response[MenuItemFactoryPluginContext.UpdateRegistry(1590)] = array;
             }
 
             if (request.Query[MenuItemFactoryPluginContext.UpdateRegistry(1615)].Any())
@@ -197,7 +197,7 @@ namespace WebInterface
                 // .Result blocks this request thread until the task finishes, and a failure
                 // arrives wrapped in AggregateException. A null result leaves the whole section
                 // out of the response.
-                var sentinels = PingServer.Server.GetSentinels().Result;
+                var sentinels = controlManager.Server.GetSentinels().Result;
                 if (sentinels != null)
                 {
                     JArray list = new JArray();
@@ -210,20 +210,20 @@ namespace WebInterface
 
                     foreach (ClientSentinelInfo s in sentinels)
                     {
-                        string DataContext = s.IsOnline ? s.Name + MenuItemFactoryPluginContext.UpdateRegistry(1663) :
+                        string label = s.IsOnline ? s.Name + MenuItemFactoryPluginContext.UpdateRegistry(1663) :
                             s.Name + MenuItemFactoryPluginContext.UpdateRegistry(1682);
 
                         list.Add(new JArray()
                         {
-                            s.ID, DataContext,
+                            s.ID, label,
                         });
                     }
 
-                    group[MenuItemFactoryPluginContext.UpdateRegistry(1703)] = list;
+                    response[MenuItemFactoryPluginContext.UpdateRegistry(1703)] = list;
                 }
             }
 
-            return group;
+            return response;
         }
     }
 }

@@ -44,7 +44,7 @@ namespace WebInterface
                 }
             }
 
-            return pageLayout.ClearAddin(targetCollector, updatedDeployment, base.Request);
+            return pageLayout.CreateResult(targetCollector, updatedDeployment, base.Request);
         }
 
         [Route("newsummary"), HttpGet]
@@ -66,7 +66,7 @@ namespace WebInterface
                 newSummary.AddHost(currentSummary.CollectorID, addHost.HostID);
             }
 
-            return pageLayout.ClearAddin(null, controlManager.GetSummary("e" + newSummary.UniqueID), base.Request);
+            return pageLayout.CreateResult(null, controlManager.GetSummary("e" + newSummary.UniqueID), base.Request);
         }
 
         [Route("newtarget"), HttpGet]
@@ -93,7 +93,7 @@ namespace WebInterface
 
             targetCollector.EnableMenuItem(collector, true);
 
-            return pageLayout.ClearAddin(targetCollector, null, base.Request);
+            return pageLayout.CreateResult(targetCollector, null, base.Request);
         }
 
         [Route("newtargetwithagent"), HttpGet]
@@ -130,7 +130,7 @@ namespace WebInterface
 
             targetCollector.EnableMenuItem(collector, true);
 
-            return pageLayout.ClearAddin(targetCollector, null, base.Request);
+            return pageLayout.CreateResult(targetCollector, null, base.Request);
         }
 
         [Route("addhost"), HttpGet]
@@ -158,7 +158,7 @@ namespace WebInterface
                 }
             }
 
-            return pageLayout.ClearAddin(null, updatedSummary, base.Request);
+            return pageLayout.CreateResult(null, updatedSummary, base.Request);
         }
 
         [Route("removefromsummary"), HttpGet]
@@ -185,7 +185,7 @@ namespace WebInterface
                 }
             }
 
-            return pageLayout.ClearAddin(null, updatedSummary, base.Request);
+            return pageLayout.CreateResult(null, updatedSummary, base.Request);
         }
 
         [Route("renamesummary"), HttpGet]
@@ -194,7 +194,7 @@ namespace WebInterface
             DeploymentEventArgs updatedSummary = controlManager.GetSummary(summaryId);
             updatedSummary.Name = name;
 
-            return pageLayout.ClearAddin(null, updatedSummary, base.Request);
+            return pageLayout.CreateResult(null, updatedSummary, base.Request);
         }
 
         [Route("closesummary"), HttpGet]
@@ -207,7 +207,7 @@ namespace WebInterface
                 controlManager.Server.DeleteSummary(deleteSummary.UniqueID);
             }
 
-            return pageLayout.ClearAddin(null, null, base.Request);
+            return pageLayout.CreateResult(null, null, base.Request);
         }
 
         [Route("stoptrace"), HttpGet]
@@ -220,7 +220,7 @@ namespace WebInterface
                 pausedCollector.SelectStore();
             }
 
-            return pageLayout.ClearAddin(pausedCollector, null, base.Request);
+            return pageLayout.CreateResult(pausedCollector, null, base.Request);
         }
 
         [Route("resumetrace"), HttpGet]
@@ -233,7 +233,7 @@ namespace WebInterface
                 resumedCollector.Exit();
             }
 
-            return pageLayout.ClearAddin(resumedCollector, null, base.Request);
+            return pageLayout.CreateResult(resumedCollector, null, base.Request);
         }
 
         [Route("resettrace"), HttpGet]
@@ -273,10 +273,10 @@ namespace WebInterface
                 currentCollector.EnableMenuItem(collector, true);
 
                 controlManager.targets.Add(currentCollector.CollectorID, currentCollector);
-                return pageLayout.ClearAddin(currentCollector, null, base.Request);
+                return pageLayout.CreateResult(currentCollector, null, base.Request);
             }
 
-            return pageLayout.ClearAddin(currentCollector, null, base.Request);
+            return pageLayout.CreateResult(currentCollector, null, base.Request);
         }
 
         [Route("close"), HttpGet]
@@ -295,7 +295,7 @@ namespace WebInterface
                 removeCollector = null;
             }
 
-            return pageLayout.ClearAddin(null, null, base.Request);
+            return pageLayout.CreateResult(null, null, base.Request);
         }
     }
 }
