@@ -19,7 +19,7 @@ namespace WebInterface
         }
 
         [Route(""), HttpGet]
-        public IActionResult UpdateRegistry([FromQuery(Name = "ID")] string id)
+        public IActionResult GetSampleData([FromQuery(Name = "ID")] string id)
         {
             DialogSet targetCollector = controlManager.GetTarget(id);
 

@@ -27,16 +27,16 @@ namespace WebInterface
         }
 
         [Route(""), HttpGet]
-        public IActionResult UpdateRegistry([FromQuery(Name = "ID")] string id)
+        public IActionResult Get([FromQuery(Name = "ID")] string id)
         {
             DialogSet targetCollector = null;
-            DeploymentEventArgs updatedDeployment = null;
+            DeploymentEventArgs summary = null;
 
             if (!String.IsNullOrEmpty(id))
             {
                 if (id.StartsWith("e"))
                 {
-                    updatedDeployment = controlManager.GetSummary(id);
+                    summary = controlManager.GetSummary(id);
                 }
                 else
                 {
@@ -44,13 +44,12 @@ namespace WebInterface
                 }
             }
 
-            return pageLayout.CreateResult(targetCollector, updatedDeployment, base.Request);
+            return pageLayout.CreateResult(targetCollector, summary, base.Request);
         }
 
         [Route("newsummary"), HttpGet]
-        public IActionResult ResolveResource([FromQuery(Name = "name")] string name, [FromQuery(Name = "addhost")] string addHostId)
+        public IActionResult NewSummary([FromQuery(Name = "name")] string name, [FromQuery(Name = "addhost")] string addHostId)
         {
-            string selectedSummaryName = name;
             IHost addHost = null;
             DialogSet currentSummary = null;
 
@@ -60,7 +59,7 @@ namespace WebInterface
                 addHost = controlManager.GetHost(currentSummary, addHostId);
             }
 
-            ISummary newSummary = controlManager.Server.CreateNewSummary(selectedSummaryName);
+            ISummary newSummary = controlManager.Server.CreateNewSummary(name);
             if (addHost != null)
             {
                 newSummary.AddHost(currentSummary.CollectorID, addHost.HostID);
@@ -70,7 +69,7 @@ namespace WebInterface
         }
 
         [Route("newtarget"), HttpGet]
-        public IActionResult EditComponent([FromQuery(Name = "target")] string targetName)
+        public IActionResult NewTarget([FromQuery(Name = "target")] string targetName)
         {
             DirectoryQueue target = DirectoryQueue.BuildFunction(targetName, false);
             IPAddress ip = target.IPAddress;
@@ -97,7 +96,7 @@ namespace WebInterface
         }
 
         [Route("newtargetwithagent"), HttpGet]
-        public async Task<IActionResult> OrderAssembly(
+        public async Task<IActionResult> NewTargetWithAgent(
             [FromQuery(Name = "ConfigurationID")] string configurationId,
             [FromQuery(Name = "Interval")] double? interval,
             [FromQuery(Name = "Target")] string targetName,
@@ -134,14 +133,13 @@ namespace WebInterface
         }
 
         [Route("addhost"), HttpGet]
-        public async Task<IActionResult> ClearAddin([FromQuery(Name = "host")] string hostId, [FromQuery(Name = "ID")] string summaryId)
+        public async Task<IActionResult> AddHost([FromQuery(Name = "host")] string hostId, [FromQuery(Name = "ID")] string summaryId)
         {
             IHost addHost = null;
             DialogSet addCollector = null;
 
             if (!String.IsNullOrEmpty(hostId))
             {
-                addHost = null;
                 addCollector = controlManager.GetTarget(hostId);
                 addHost = controlManager.GetHost(addCollector, hostId);
             }
@@ -162,7 +160,7 @@ namespace WebInterface
         }
 
         [Route("removefromsummary"), HttpGet]
-        public IActionResult CloseCondition([FromQuery(Name = "host")] string hostId, [FromQuery(Name = "ID")] string summaryId)
+        public IActionResult RemoveFromSummary([FromQuery(Name = "host")] string hostId, [FromQuery(Name = "ID")] string summaryId)
         {
             IHost removeHost = null;
             DialogSet removeCollector = null;
@@ -189,7 +187,7 @@ namespace WebInterface
         }
 
         [Route("renamesummary"), HttpGet]
-        public IActionResult BuildFunction([FromQuery(Name = "name")] string name, [FromQuery(Name = "ID")] string summaryId)
+        public IActionResult RenameSummary([FromQuery(Name = "name")] string name, [FromQuery(Name = "ID")] string summaryId)
         {
             DeploymentEventArgs updatedSummary = controlManager.GetSummary(summaryId);
             updatedSummary.Name = name;
@@ -198,7 +196,7 @@ namespace WebInterface
         }
 
         [Route("closesummary"), HttpGet]
-        public IActionResult HideGroup([FromQuery(Name = "ID")] string summaryId)
+        public IActionResult CloseSummary([FromQuery(Name = "ID")] string summaryId)
         {
             DeploymentEventArgs deleteSummary = controlManager.GetSummary(summaryId);
 
@@ -211,7 +209,7 @@ namespace WebInterface
         }
 
         [Route("stoptrace"), HttpGet]
-        public IActionResult PrintProject([FromQuery(Name = "ID")] string id)
+        public IActionResult StopTrace([FromQuery(Name = "ID")] string id)
         {
             DialogSet pausedCollector = null;
             if (!String.IsNullOrEmpty(id))
@@ -224,7 +222,7 @@ namespace WebInterface
         }
 
         [Route("resumetrace"), HttpGet]
-        public IActionResult CleanNetwork([FromQuery(Name = "ID")] string id)
+        public IActionResult ResumeTrace([FromQuery(Name = "ID")] string id)
         {
             DialogSet resumedCollector = null;
             if (!String.IsNullOrEmpty(id))
@@ -237,7 +235,7 @@ namespace WebInterface
         }
 
         [Route("resettrace"), HttpGet]
-        public IActionResult TogglePane([FromQuery(Name = "ID")] string id)
+        public IActionResult ResetTrace([FromQuery(Name = "ID")] string id)
         {
             DialogSet currentCollector = null;
             if (!String.IsNullOrEmpty(id))
@@ -247,8 +245,6 @@ namespace WebInterface
                 string target = currentCollector.OriginalTarget;
                 controlManager.targets.Remove(currentCollector.CollectorID);
                 currentCollector.HideImage(true);
-
-                currentCollector = null;
 
                 DirectoryQueue specifiedTarget = DirectoryQueue.BuildFunction(target, false);
                 IPAddress ip = specifiedTarget.IPAddress;
@@ -280,7 +276,7 @@ namespace WebInterface
         }
 
         [Route("close"), HttpGet]
-        public IActionResult ConnectDomain([FromQuery(Name = "ID")] string id)
+        public IActionResult Close([FromQuery(Name = "ID")] string id)
         {
             DialogSet removeCollector = null;
 
@@ -288,11 +284,8 @@ namespace WebInterface
             {
                 removeCollector = controlManager.GetTarget(id);
 
-                string target = removeCollector.OriginalTarget;
-                bool removedWindow = controlManager.targets.Remove(removeCollector.CollectorID);
+                controlManager.targets.Remove(removeCollector.CollectorID);
                 removeCollector.HideImage(true);
-
-                removeCollector = null;
             }
 
             return pageLayout.CreateResult(null, null, base.Request);

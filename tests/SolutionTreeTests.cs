@@ -27,8 +27,8 @@ public class SolutionTreeTests
         connection.PingServer.DefaultTraceInterval = TimeSpan.FromSeconds(3);
 
         // The response's JSON keys are hidden strings, so the request stops after the view is cached.
-        await Assert.ThrowsAsync<TypeInitializationException>(() => controller.OrderAssembly("c1", 2.5, "127.0.0.1", 7));
-        await Assert.ThrowsAsync<TypeInitializationException>(() => controller.OrderAssembly("c1", null, "127.0.0.1", 7));
+        await Assert.ThrowsAsync<TypeInitializationException>(() => controller.NewTargetWithAgent("c1", 2.5, "127.0.0.1", 7));
+        await Assert.ThrowsAsync<TypeInitializationException>(() => controller.NewTargetWithAgent("c1", null, "127.0.0.1", 7));
 
         Assert.Equal(new[] { TimeSpan.FromSeconds(2.5), TimeSpan.FromSeconds(3) },
             manager.targets.Values.Select(q => connection.PingServer.GetCollectorByID(q.CollectorID).Interval).OrderBy(q => q));
