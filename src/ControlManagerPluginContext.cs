@@ -127,7 +127,7 @@ namespace WebInterface
 
         /// <summary>
         /// Empty path segments are discarded, so doubled or trailing separators do not create extra
-        /// parts. When the helper's result is not 1, the second segment must be an integer.
+        /// parts. When there is more than one part, the second segment must be an integer.
         /// Otherwise int.Parse or the index throws. A null host is reported as an exception that
         /// quotes the path.
         /// </summary>

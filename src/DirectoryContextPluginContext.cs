@@ -48,14 +48,14 @@ namespace WebInterface
 
 			// Any request without a matching scheme, user name and password falls through to the
 			// 401 response below.
-			string au = context.Request.Headers[MenuItemFactoryPluginContext.UpdateRegistry(308)];
+			string authorization = context.Request.Headers[MenuItemFactoryPluginContext.UpdateRegistry(308)];
 
 
-			if (au != null)
+			if (authorization != null)
 			{
-				if (au.StartsWith(MenuItemFactoryPluginContext.UpdateRegistry(335), StringComparison.OrdinalIgnoreCase))
+				if (authorization.StartsWith(MenuItemFactoryPluginContext.UpdateRegistry(335), StringComparison.OrdinalIgnoreCase))
 				{
-					var passEnc = au.Substring(MenuItemFactoryPluginContext.UpdateRegistry(346).Length).Trim();					
+					var passEnc = authorization.Substring(MenuItemFactoryPluginContext.UpdateRegistry(346).Length).Trim();					
 
 					string authSecret = encoding.GetString(Convert.FromBase64String(passEnc));
 

@@ -25,8 +25,8 @@ namespace WebInterface
 
         /// <summary>
         /// Emits one JSON object per column in enumeration order, each with a zero-based position.
-        /// The type code is taken from the first helper that returns non-null, and 10 is used when
-        /// none does.
+        /// The type code is taken from the first column kind that matches, and 10 is used when none
+        /// does.
         /// </summary>
         JArray GetColumns(WindowHelper colDefs)
         {

@@ -103,8 +103,8 @@ namespace WebInterface
 			// than captured once.
 			app.UseBasicAuthentication(() =>
 			{                                
-				var authority = webSettings.UpdateRegistry;
-				return (authority.Authenticate, authority.Username, authority.Password);
+				var settings = webSettings.Settings;
+				return (settings.Authenticate, settings.Username, settings.Password);
 			});
 
 			// MVC comes before the file middleware, so a matching controller route wins over an

@@ -9,12 +9,12 @@ namespace WebInterface
     class ToolbarTokenPluginContext : Controller
     {
         private ControlManagerPluginContext controlManager;
-        private CanvasCreationHandler dockingPaneList;
+        private CanvasCreationHandler canvasCreation;
 
-        public ToolbarTokenPluginContext(ControlManagerPluginContext controlManager, CanvasCreationHandler dockingPaneList)
+        public ToolbarTokenPluginContext(ControlManagerPluginContext controlManager, CanvasCreationHandler canvasCreation)
         {
             this.controlManager = controlManager;
-            this.dockingPaneList = dockingPaneList;
+            this.canvasCreation = canvasCreation;
         }
     }
 }

@@ -6,19 +6,19 @@ using Utils;
 namespace WebInterface
 {
 	/// <summary>
-	/// Converts between a Guid's text form and the encoded form handled by AspectSitePluginContext.
+	/// Converts between a Guid's text form and its base64 form.
 	/// </summary>
 	public static class GuidTextConverter
 	{
 		/// <summary>
-		/// Returns an empty string unless the value from LineSitePluginContext is 16, because new
-		/// Guid(byte[]) needs exactly 16 bytes.
+		/// Returns an empty string unless the text decodes to 16 bytes, because new Guid(byte[])
+		/// needs exactly 16 bytes.
 		/// </summary>
 		public static string Decode(string text)
 		{
-			byte[] @as = Convert.FromBase64String(text);
-			if (@as.Length == 16)
-				return new System.Guid(@as).ToString();
+			byte[] bytes = Convert.FromBase64String(text);
+			if (bytes.Length == 16)
+				return new System.Guid(bytes).ToString();
 
 			return "";
 		}
@@ -31,8 +31,8 @@ namespace WebInterface
 		{
 			try
 			{
-				var gUid = Guid.Parse(guidText);
-				return Convert.ToBase64String(gUid.ToByteArray());
+				var guid = Guid.Parse(guidText);
+				return Convert.ToBase64String(guid.ToByteArray());
 			}
 			catch (Exception ex)
 			{
@@ -88,9 +88,9 @@ namespace WebInterface
 		private static string GetEmbeddedAssemblyName(System.Reflection.Assembly assembly)
 		{
 			string asmName = assembly.FullName;
-			int ic = asmName.IndexOf(',');
-			if (ic >= 0)
-				asmName = asmName.Substring(0, ic);
+			int commaIndex = asmName.IndexOf(',');
+			if (commaIndex >= 0)
+				asmName = asmName.Substring(0, commaIndex);
 
 			return asmName + '&';
 		}

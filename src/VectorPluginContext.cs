@@ -5,7 +5,7 @@ using Seldevel.Settings.Server;
 namespace WebInterface
 {
     /// <summary>
-    /// Holds the current web server settings, which ResolveResource swaps out when they change at
+    /// Holds the current web server settings, which Update swaps out when they change at
     /// runtime.
     /// </summary>
     class VectorPluginContext
@@ -16,8 +16,8 @@ namespace WebInterface
             this.settings = settings;
         }
 
-        public WebServerSettings UpdateRegistry { get { return settings; } }
-        public void ResolveResource(WebServerSettings settings) { this.settings = settings; }
+        public WebServerSettings Settings { get { return settings; } }
+        public void Update(WebServerSettings settings) { this.settings = settings; }
 
     }
 }

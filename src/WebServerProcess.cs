@@ -51,7 +51,7 @@ namespace WebInterface
 				{
 					return;
 				}
-				webHost.Services.GetRequiredService<VectorPluginContext>().ResolveResource(settings);
+				webHost.Services.GetRequiredService<VectorPluginContext>().Update(settings);
 			}
 		}
 
