@@ -51,18 +51,18 @@ namespace WebInterface
         public IActionResult NewSummary([FromQuery(Name = "name")] string name, [FromQuery(Name = "addhost")] string addHostId)
         {
             IHost addHost = null;
-            DialogSet currentSummary = null;
+            DialogSet addCollector = null;
 
             if (!String.IsNullOrEmpty(addHostId))
             {
-                currentSummary = controlManager.GetTarget(addHostId);
-                addHost = controlManager.GetHost(currentSummary, addHostId);
+                addCollector = controlManager.GetTarget(addHostId);
+                addHost = controlManager.GetHost(addCollector, addHostId);
             }
 
             ISummary newSummary = controlManager.Server.CreateNewSummary(name);
             if (addHost != null)
             {
-                newSummary.AddHost(currentSummary.CollectorID, addHost.HostID);
+                newSummary.AddHost(addCollector.CollectorID, addHost.HostID);
             }
 
             return pageLayout.CreateResult(null, controlManager.GetSummary("e" + newSummary.UniqueID), base.Request);
